@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GlobalLastScriptForExit : MonoBehaviour
+{
+	void OnApplicationQuit ()
+	{
+	}
+	
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class MessageLightingOffsetForBumpChanged : IMessage
+{
+	private MessageLightingOffsetForBumpChanged()
+	{
+	}
+	
+	static private MessageLightingOffsetForBumpChanged instance = new MessageLightingOffsetForBumpChanged();
+	
+	static public MessageLightingOffsetForBumpChanged Create()
+	{
+		return instance;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+using System;
+
+public class MessageWebServer_TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT : MessageWebServer {
+	
+	//--------- PUBLIC
+	public MessageWebServer_TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT(WWWForm p_wwwForm, Action<MessageWebServer> p_onSuccess, Action<MessageWebServer> p_onFailure) 
+		: base(MessageWebServer.Type.TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT, 
+		       GlobalUtils.SERVER_PATH_FOR_STATS_PAGES+"GetLayoutsStatistics.php", 
+		       p_wwwForm, p_onSuccess, p_onFailure) {}
+}
