@@ -219,7 +219,7 @@ public class DialogChangeLayout : MonoBehaviour
             {
                 Debug.Log("Configuration has changed since last server stats call. Fields won't be updated.");
             }
-			else if (p_state == WebServerStatsUsingPlayer.State.NOK_FROM_SERVER)
+			else if (p_state == WebServerStatsUsingPlayer.State.NOK)
 			{
 				_mainToolBar.ShowBottomInformation(this.gameObject, "bottomLine.applicationFailedToConnectToServer", 5f);
 				

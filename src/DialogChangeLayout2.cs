@@ -376,7 +376,7 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
             {
                 Debug.Log("Configuration has changed since last server stats call. Fields won't be updated.");
             }
-            else if (p_state == WebServerStatsUsingPlayer.State.NOK_APPLICATION_NOT_CONNECTED_TO_SERVER)
+            else if (p_state == WebServerStatsUsingPlayer.State.NOK)
             {
 				_mainToolBar.ShowBottomInformation(gameObject, "bottomLine.applicationFailedToConnectToServer", 5, false);
             }

@@ -295,7 +295,7 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
     {
         statisticsToUpload = null;
         _mainToolBar.HideBottomInformation(gameObject);
-        if (p_state == WebServerStatsUsingPlayer.State.NOK_SERVER_CONNECTION_PROBLEM || p_state == WebServerStatsUsingPlayer.State.NOK_PLAYER_NOT_CREATED)
+        if (p_state == WebServerStatsUsingPlayer.State.NOK || p_state == WebServerStatsUsingPlayer.State.NOK_PLAYER_NOT_CREATED)
         {
             _mainToolBar.ShowBottomInformation(gameObject, "bottomLine.applicationFailedToConnectToServer", 4.0f);
         }
@@ -437,7 +437,7 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
     {
         if (UpdateRequests() == false)
         {
-            if (p_state == WebServerStatsUsingPlayer.State.NOK_SERVER_CONNECTION_PROBLEM)
+            if (p_state == WebServerStatsUsingPlayer.State.NOK)
             {
                 _mainToolBar.ShowBottomInformation(gameObject, "bottomLine.applicationFailedToConnectToServer", 5.0f);
             }

@@ -257,7 +257,7 @@ public class DialogWin : MonoBehaviour
 
   private void OnBestPerformancesForLayoutReady(WebServerStatsUsingPlayer.State p_state) {
     _mainToolBar.HideBottomInformation(gameObject);
-    if (WebServerStatsUsingPlayer.State.NOT_READY == p_state) {
+    if (WebServerStatsUsingPlayer.State.NOK == p_state) {
       _mainToolBar.ShowBottomInformation(gameObject, "bottomLine.applicationFailedToConnectToServer", 4f, false);
     }
     else if (WebServerStatsUsingPlayer.State.NOK_PLAYER_NOT_CREATED == p_state) {

@@ -726,10 +726,10 @@ public class UserPreferences {
 		// writes it to PlayerPrefs.
 		if (_cacheDifficulty == StatisticEntry.Difficulty.DIFFICULTY_UNDEFINED){
 			_cacheDifficulty = (StatisticEntry.Difficulty)PlayerPrefs.GetInt(KEY_LAST_DIFFICULTY_PLAYED, LAST_DIFFICULTY_PLAYED_DEFAULT);
-			// Any stored int outside the EASY to HARD range is replaced by NORMAL and logged, so
+			// Any stored int outside the NOVICE to EXPERT range is replaced by NORMAL and logged, so
 			// callers always get a difficulty in that range after a load.
-			if ((int)_cacheDifficulty < (int)StatisticEntry.Difficulty.DIFFICULTY_EASY
-			    || (int)_cacheDifficulty > (int)StatisticEntry.Difficulty.DIFFICULTY_HARD){
+			if ((int)_cacheDifficulty < (int)StatisticEntry.Difficulty.DIFFICULTY_NOVICE
+			    || (int)_cacheDifficulty > (int)StatisticEntry.Difficulty.DIFFICULTY_EXPERT){
 				_cacheDifficulty = StatisticEntry.Difficulty.DIFFICULTY_NORMAL;
                 Debug.LogError("Registry difficulty has no sens");
 			}

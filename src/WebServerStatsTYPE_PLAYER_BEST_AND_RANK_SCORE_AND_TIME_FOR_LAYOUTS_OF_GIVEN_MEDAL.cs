@@ -133,7 +133,7 @@ public class WebServerStatsTYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUTS_
 	
 	void OnDataReadyInAsyncTask(AsyncTask p_onExtractFromCacheDone) {	
 		if(readTask == p_onExtractFromCacheDone) {
-			UpdateDone(readTask.IsSuccess() ? WebServerStatsUsingPlayer.State.USED_CACHE : WebServerStatsUsingPlayer.State.NOK);
+			UpdateDone(readTask.IsSuccess() ? WebServerStatsUsingPlayer.State.OK_FROM_CACHE : WebServerStatsUsingPlayer.State.NOK);
 		}
 		else {
 			UpdateDone(WebServerStatsUsingPlayer.State.NOK);
