@@ -99,6 +99,7 @@ namespace UnityEngine
         internal readonly List<IEnumerator> m_stack = new List<IEnumerator>();
         internal bool m_done, m_endOfFrame;
         Func<bool> m_ready;
+        Coroutine m_waitFor;
 
         internal Coroutine(MonoBehaviour p_owner, IEnumerator p_routine, string p_name)
         {
@@ -108,7 +109,7 @@ namespace UnityEngine
 
         internal void Step()
         {
-            m_ready = null; m_endOfFrame = false;
+            m_ready = null; m_waitFor = null; m_endOfFrame = false;
             while (!m_done)
             {
                 IEnumerator l_top = m_stack[m_stack.Count - 1];
@@ -118,8 +119,10 @@ namespace UnityEngine
                 if (!l_more)
                 {
                     m_stack.RemoveAt(m_stack.Count - 1);
-                    if (m_stack.Count == 0) Stop();
-                    continue;
+                    if (m_stack.Count > 0) continue;
+                    Stop();
+                    foreach (Coroutine c in s_all.ToArray()) if (c.m_waitFor == this) c.Step();
+                    return;
                 }
                 object l_yielded = l_top.Current;
                 int l_frame = Time.frameCount;
@@ -131,7 +134,7 @@ namespace UnityEngine
                     m_ready = () => Time.frameCount > l_frame && Time.time >= l_end;
                 }
                 else if (l_yielded is WWW) { WWW l_www = (WWW)l_yielded; m_ready = () => Time.frameCount > l_frame && l_www.isDone; }
-                else if (l_yielded is Coroutine) { Coroutine l_other = (Coroutine)l_yielded; m_ready = () => l_other.m_done; }
+                else if (l_yielded is Coroutine) { m_waitFor = (Coroutine)l_yielded; m_ready = () => m_waitFor.m_done; }
                 else m_ready = () => Time.frameCount > l_frame;
                 return;
             }

@@ -34,12 +34,13 @@ namespace UnityEngine
         // Unity's null: a destroyed object equals null.
         public static bool operator ==(Object a, Object b)
         {
-            bool an = (object)a == null || a.m_destroyed, bn = (object)b == null || b.m_destroyed;
-            return an || bn ? an && bn : ReferenceEquals(a, b);
+            if ((object)a == null) return (object)b == null || b.m_destroyed;
+            if ((object)b == null) return a.m_destroyed;
+            return ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public static implicit operator bool(Object o) { return o != null; }
-        public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && m_destroyed; }
+        public override bool Equals(object o) { return o is Object ? ReferenceEquals(this, o) : o == null && m_destroyed; }
         public override int GetHashCode() { return GetInstanceID(); }
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
