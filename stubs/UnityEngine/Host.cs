@@ -18,7 +18,7 @@ namespace UnityEngine
 
         public static void RegisterScene(int p_index, Action p_builder) { s_scenes[p_index] = p_builder; }
 
-        // Runs the scene builder; the objects of the scenes loaded before are destroyed unless kept by DontDestroyOnLoad.
+        // Runs the scene builder (see RunBuilder); the objects of the scenes loaded before are destroyed unless kept by DontDestroyOnLoad.
         public static void LoadLevel(int p_index)
         {
             foreach (GameObject go in GameObject.s_all.ToArray())
@@ -31,8 +31,14 @@ namespace UnityEngine
             Action l_builder;
             if (!s_scenes.TryGetValue(p_index, out l_builder))
                 throw new ArgumentException("Level " + p_index + " couldn't be loaded because it has not been registered.");
-            l_builder();
+            // As a scene is loaded in Unity: the builder sets the fields first, then the scene's scripts get Awake and OnEnable.
+            s_building = true;
+            try { l_builder(); }
+            finally { s_building = false; }
+            foreach (MonoBehaviour b in MonoBehaviour.s_all.ToArray())
+                if (!b.m_awoken && b != null && b.gameObject.activeInHierarchy) b.Activate();
         }
+        internal static bool s_building;
 
         public static void Frame(float p_deltaTime)
         {
@@ -51,6 +57,11 @@ namespace UnityEngine
             Call("Update");
             Coroutine.ResumeAll(false);
             Call("LateUpdate");
+            // Nothing is drawn, but each enabled camera's scripts get OnPreRender as before a render.
+            foreach (Object l_camera in Object.FindObjectsOfType(typeof(Camera)))
+                if (((Camera)l_camera).enabled)
+                    foreach (MonoBehaviour b in ((Camera)l_camera).GetComponents<MonoBehaviour>())
+                        if (b.m_started && b.isActiveAndEnabled) b.CallMessage("OnPreRender");
             Coroutine.ResumeAll(true);
             Object.ProcessPendingDestroys();
             foreach (int l_level in s_pendingLevels.ToArray()) { s_pendingLevels.Remove(l_level); RunBuilder(l_level); }
@@ -72,6 +83,7 @@ namespace UnityEngine
             Object.ForgetAll();
             s_scenes.Clear();
             s_pendingLevels.Clear();
+            s_building = false;
             Time.time = Time.deltaTime = Time.fixedTime = 0f;
             Time.frameCount = 0;
             Input.Clear();

@@ -150,6 +150,7 @@ namespace UnityEngine
             }
             Quaternion r = new Quaternion(a.x * ka + b.x * kb, a.y * ka + b.y * kb, a.z * ka + b.z * kb, a.w * ka + b.w * kb);
             float n = (float)Math.Sqrt(Dot(r, r));
+            if (n < 1e-6f) return identity;
             return new Quaternion(r.x / n, r.y / n, r.z / n, r.w / n);
         }
         public static Quaternion operator *(Quaternion a, Quaternion b)

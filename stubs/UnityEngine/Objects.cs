@@ -265,8 +265,10 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, true, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, false, options); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { SendMessage(methodName, value, true, options); }
+        // To every script of an active object, enabled or not, as in Unity.
         void SendMessage(string p_name, object p_value, bool p_hasValue, SendMessageOptions p_options)
         {
+            if (!activeInHierarchy) return;
             bool l_received = false;
             object l_ignored;
             foreach (Component c in m_components.ToArray())
@@ -407,6 +409,7 @@ namespace UnityEngine
 
         internal void Activate()
         {
+            if (Host.s_building) return;
             object r;
             if (!m_awoken)
             {
@@ -476,17 +479,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in Coroutine.s_all.ToArray()) if (c.m_owner == this) c.Stop();
         }
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-        IEnumerator InvokeLater(string p_name, float p_time)
-        {
-            yield return new WaitForSeconds(p_time);
-            object r;
-            Invoke(this, p_name, null, false, out r);
-        }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class Transform : Component, IEnumerable
