@@ -51,7 +51,9 @@ namespace UnityEngine
         public WWW(string url, WWWForm form)
         {
             this.url = url;
-            Task.Run(() => Load(form == null ? null : form.ToContent()));
+            // A local file is read at once (the coroutine still resumes on a later frame); a web address in the background.
+            if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) Load(null).Wait();
+            else Task.Run(() => Load(form == null ? null : form.ToContent()));
         }
 
         async Task Load(HttpContent p_post)
@@ -62,7 +64,7 @@ namespace UnityEngine
                 {
                     string l_path = url.Substring(7);
                     if (Path.DirectorySeparatorChar == '/') l_path = l_path.Replace('\\', '/');
-                    m_bytes = await File.ReadAllBytesAsync(l_path, m_cancel.Token);
+                    m_bytes = File.ReadAllBytes(l_path);
                     m_received = m_total = m_bytes.Length;
                 }
                 else
