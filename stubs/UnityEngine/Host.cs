@@ -173,7 +173,6 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
         // The host's clock: frames are simulated, so real time is the frame time.
         public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -203,7 +202,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly bool[] s_buttons = new bool[3], s_buttonsDown = new bool[3], s_buttonsUp = new bool[3];
-        static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
         static Touch[] s_touches = new Touch[0];
 
@@ -214,10 +213,7 @@ namespace UnityEngine
         public static float GetAxis(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
         public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
-        public static bool anyKey { get { return s_keys.Count > 0 || s_buttons.Any(b => b); } }
         public static int touchCount { get { return s_touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
         public static Touch GetTouch(int index) { return s_touches[index]; }
 
         public static void SetMousePosition(Vector3 p_position) { mousePosition = p_position; }
@@ -229,14 +225,14 @@ namespace UnityEngine
         public static void SetAxis(string p_axisName, float p_value) { s_axes[p_axisName] = p_value; }
         public static void SetKey(KeyCode p_key, bool p_down)
         {
-            if (p_down ? s_keys.Add(p_key) : s_keys.Remove(p_key)) (p_down ? s_keysDown : s_keysUp).Add(p_key);
+            if (p_down ? s_keys.Add(p_key) : s_keys.Remove(p_key)) { if (p_down) s_keysDown.Add(p_key); }
         }
         public static void SetTouches(params Touch[] p_touches) { s_touches = p_touches ?? new Touch[0]; }
 
         internal static void EndFrame()
         {
             Array.Clear(s_buttonsDown, 0, 3); Array.Clear(s_buttonsUp, 0, 3);
-            s_keysDown.Clear(); s_keysUp.Clear(); s_axes.Clear();
+            s_keysDown.Clear(); s_axes.Clear();
             s_touches = new Touch[0];
         }
         internal static void Clear()
@@ -300,7 +296,6 @@ namespace UnityEngine
                 return l_path;
             }
         }
-        public static string temporaryCachePath { get { return persistentDataPath; } }
 
         public static RuntimePlatform platform
         {
@@ -310,8 +305,6 @@ namespace UnityEngine
                 return OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
             }
         }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static SystemLanguage systemLanguage
         {
             get
@@ -337,11 +330,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
     }
 
@@ -375,13 +365,10 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void SetInt(string key, int value) { Values[key] = value; }
         public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }

@@ -40,7 +40,6 @@ namespace UnityEngine
             Vector3 l_min = vertices.Aggregate(Vector3.Min), l_max = vertices.Aggregate(Vector3.Max);
             bounds = new Bounds((l_min + l_max) * 0.5f, l_max - l_min);
         }
-        public void MarkDynamic() { }
     }
 
     public sealed class Shader : Object
@@ -77,7 +76,6 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
         public float mipMapBias { get; set; }
-        public int anisoLevel { get; set; } = 1;
     }
 
     public class Texture2D : Texture
@@ -122,13 +120,9 @@ namespace UnityEngine
         }
         public Color32[] GetPixels32() { return (Color32[])(m_pixels ?? new Color32[width * height]).Clone(); }
         public void SetPixels32(Color32[] colors) { m_pixels = (Color32[])colors.Clone(); m_png = null; }
-        public void SetPixel(int x, int y, Color color) { if (m_pixels == null) m_pixels = new Color32[width * height]; m_pixels[y * width + x] = color; m_png = null; }
-        public Color GetPixel(int x, int y) { return m_pixels == null ? new Color(0, 0, 0, 0) : (Color)m_pixels[y * width + x]; }
         // Nothing is rendered here: the pixels read are blank.
         public void ReadPixels(Rect source, int destX, int destY) { if (m_pixels == null) m_pixels = new Color32[width * height]; m_png = null; }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
-        public void Resize(int p_width, int p_height) { width = p_width; height = p_height; m_pixels = null; m_png = null; }
 
         // A PNG of the pixels (RGBA, 8 bits, no filter).
         public byte[] EncodeToPNG()
@@ -178,7 +172,6 @@ namespace UnityEngine
     public struct WebCamDevice
     {
         public string name { get; internal set; }
-        public bool isFrontFacing { get; internal set; }
     }
 
     // No camera here: there is no device, and a texture never plays.
@@ -207,32 +200,23 @@ namespace UnityEngine
             set { sharedMaterial = value; m_ownMaterial = true; }
         }
         public Material sharedMaterial { get; set; }
-        public Material[] materials { get { return material == null ? new Material[0] : new[] { material }; } set { material = value.FirstOrDefault(); } }
-        public bool castShadows { get; set; }
-        public bool receiveShadows { get; set; }
     }
     public class MeshRenderer : Renderer { }
     public class MeshFilter : Component
     {
         Mesh m_mesh;
         public Mesh mesh { get { return m_mesh ?? (m_mesh = new Mesh()); } set { m_mesh = value; } }
-        public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; } }
     }
 
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
     }
-    public class BoxCollider : Collider
-    {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
-    }
+    public class BoxCollider : Collider { }
 
     public sealed class Light : Behaviour
     {
         public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
     }
 
     public sealed class AudioClip : Object
@@ -247,20 +231,15 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
         public AudioClip lastPlayedClip { get; private set; }
         public float lastPlayedVolume { get; private set; }
         public void Play() { if (clip != null) { isPlaying = true; Record(clip, volume); } }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
         public void PlayOneShot(AudioClip p_clip) { PlayOneShot(p_clip, 1f); }
         public void PlayOneShot(AudioClip p_clip, float volumeScale) { if (p_clip != null) Record(p_clip, volume * volumeScale); }
         void Record(AudioClip p_clip, float p_volume) { lastPlayedClip = p_clip; lastPlayedVolume = p_volume; }
     }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public sealed class Camera : Behaviour
     {
@@ -271,14 +250,8 @@ namespace UnityEngine
         public float farClipPlane { get; set; } = 1000f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
-        public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public TransparencySortMode transparencySortMode { get; set; }
         public float aspect { get { return m_aspect ?? (Screen.height > 0 ? (float)Screen.width / Screen.height : 1f); } set { m_aspect = value; } }
-        public float pixelWidth { get { return Screen.width; } }
-        public float pixelHeight { get { return Screen.height; } }
         public static Camera main { get { return (Camera)FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).CompareTag("MainCamera")); } }
 
         // Set by the caller, else made from fieldOfView, aspect and the clip planes (or orthographicSize).
@@ -307,7 +280,6 @@ namespace UnityEngine
             float w = l_clip.w == 0f ? 1f : l_clip.w;
             return new Vector3((l_clip.x / w + 1f) * 0.5f * Screen.width, (l_clip.y / w + 1f) * 0.5f * Screen.height, -l_view.z);
         }
-        public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / Screen.width, position.y / Screen.height, position.z); }
     }
 
     public sealed class TextAsset : Object
@@ -322,34 +294,25 @@ namespace UnityEngine
     // Nothing is drawn: the calls are accepted and do nothing.
     public static class GL
     {
-        public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1;
+        public const int QUADS = 7;
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Color(Color c) { }
         public static void Vertex(Vector3 v) { }
-        public static void Vertex3(float x, float y, float z) { }
-        public static void TexCoord2(float x, float y) { }
-        public static void PushMatrix() { }
-        public static void PopMatrix() { }
-        public static void LoadOrtho() { }
     }
     public static class GUI
     {
-        public static Color color { get; set; } = UnityEngine.Color.white;
-        public static int depth { get; set; }
         public static void DrawTexture(Rect position, Texture image) { }
         public static void DrawTextureWithTexCoords(Rect position, Texture image, Rect texCoords) { }
     }
     public static class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) { }
     }
 
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get { return true; } }
-        public float progress { get { return 1f; } }
     }
 
     // Loads the files under <dataPath>/Resources; a path is without its extension, its kind follows the extension.
@@ -386,6 +349,5 @@ namespace UnityEngine
             return l_asset;
         }
         public static AsyncOperation UnloadUnusedAssets() { GC.Collect(); return new AsyncOperation(); }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

@@ -13,9 +13,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 
     public class Object
     {
@@ -91,23 +88,16 @@ namespace UnityEngine
         // Scene objects only when their game object is active, as in Unity.
         public static Object[] FindObjectsOfType(Type type)
         {
-            return AllLive().Where(o => type.IsInstanceOfType(o) && !(o is Component && !((Component)o).gameObject.activeInHierarchy)
-                && !(o is GameObject && !((GameObject)o).activeInHierarchy)).ToArray();
+            return AllLive().Where(o =>
+            {
+                GameObject go = o is Component ? ((Component)o).gameObject : o as GameObject;
+                return type.IsInstanceOfType(o) && (go != null ? go.activeInHierarchy : !(o is Component));
+            }).ToArray();
         }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-        public static Object Instantiate(Object original) { return Instantiate(original, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object l_clone = Instantiate(original, null);
-            Transform t = l_clone is GameObject ? ((GameObject)l_clone).transform : ((Component)l_clone).transform;
-            t.position = position; t.rotation = rotation;
-            return l_clone;
-        }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        static Object Instantiate(Object original, object unused)
+        // A copy of an asset, or of a whole game object with its children and scripts (their references inside the copy follow it).
+        public static Object Instantiate(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             Component c = original as Component;
@@ -200,9 +190,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public void SetActive(bool value)
         {
@@ -238,9 +225,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_components.OfType<T>().FirstOrDefault(); }
         public Component GetComponent(Type type) { return m_components.FirstOrDefault(type.IsInstanceOfType); }
-        public Component GetComponent(string type) { return m_components.FirstOrDefault(c => c.GetType().Name == type); }
         public T[] GetComponents<T>() { return m_components.OfType<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return m_components.Where(type.IsInstanceOfType).ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -255,12 +240,6 @@ namespace UnityEngine
             p_result.AddRange(p_go.m_components.OfType<T>());
             foreach (Transform child in p_go.m_transform.m_children) Collect(child.gameObject, p_includeInactive, p_result);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
-        }
-
         public void SendMessage(string methodName) { SendMessage(methodName, null, false, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, true, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, false, options); }
@@ -276,13 +255,6 @@ namespace UnityEngine
             if (!l_received && p_options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + p_name + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (!activeInHierarchy) return;
-            SendMessage(methodName, value, true, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in m_transform.m_children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, options);
-        }
-
         // Active objects only, by name or by a path of names ("a/b", "/root/b").
         public static GameObject Find(string name)
         {
@@ -351,20 +323,15 @@ namespace UnityEngine
         public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
         public Camera camera { get { return m_gameObject.camera; } }
         public Renderer renderer { get { return m_gameObject.renderer; } }
-        public Collider collider { get { return m_gameObject.collider; } }
-        public Light light { get { return m_gameObject.light; } }
-        public AudioSource audio { get { return m_gameObject.audio; } }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, value, options); }
         public bool CompareTag(string p_tag) { return m_gameObject.CompareTag(p_tag); }
 
         internal override void DestroyNow()
@@ -470,11 +437,6 @@ namespace UnityEngine
             foreach (Coroutine c in Coroutine.s_all.ToArray())
                 if (c.m_owner == this && c.m_name == methodName) c.Stop();
         }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Coroutine.s_all.ToArray())
-                if (c.m_owner == this && c.m_stack.Count > 0 && c.m_stack.Last() == routine) c.Stop();
-        }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Coroutine.s_all.ToArray()) if (c.m_owner == this) c.Stop();
@@ -526,9 +488,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string p_name) { return Find(p_name); }
-        public bool IsChildOf(Transform p_parent) { for (Transform t = this; t != null; t = t.m_parent) if (t == p_parent) return true; return false; }
-        public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.parent = null; }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -552,13 +511,9 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
