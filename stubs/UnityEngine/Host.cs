@@ -100,7 +100,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     // A running coroutine: a stack of IEnumerators (a yielded IEnumerator runs nested) and what it waits for.
     public sealed class Coroutine : YieldInstruction
@@ -247,8 +246,7 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1024;
         public static int height { get; private set; } = 768;
-        public static bool fullScreen { get; set; }
-        public static void SetResolution(int p_width, int p_height, bool p_fullscreen) { width = p_width; height = p_height; fullScreen = p_fullscreen; }
+        public static void SetResolution(int p_width, int p_height, bool p_fullscreen) { width = p_width; height = p_height; }
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
@@ -263,7 +261,7 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string s_dataPath, s_persistentDataPath;
+        static string s_dataPath;
 
         // env UNITY_DATA_PATH, else the nearest folder named Assets up from the current directory, then from the program's.
         public static string dataPath

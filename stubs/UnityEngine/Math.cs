@@ -260,13 +260,6 @@ namespace UnityEngine
             m.m32 = -1f;
             return m;
         }
-        public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            Matrix4x4 m = identity;
-            m.m00 = 2f / (right - left); m.m11 = 2f / (top - bottom); m.m22 = -2f / (zFar - zNear);
-            m.m03 = -(right + left) / (right - left); m.m13 = -(top + bottom) / (top - bottom); m.m23 = -(zFar + zNear) / (zFar - zNear);
-            return m;
-        }
         public Matrix4x4 inverse { get { return Inverse(this); } }
         public static Matrix4x4 Inverse(Matrix4x4 m)
         {

@@ -222,7 +222,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         internal byte[] m_data;
-        public float length { get; internal set; }
     }
 
     // Nothing is heard: Play / PlayOneShot record the clip and the volume.
@@ -248,26 +247,15 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
         public TransparencySortMode transparencySortMode { get; set; }
         public float aspect { get { return m_aspect ?? (Screen.height > 0 ? (float)Screen.width / Screen.height : 1f); } set { m_aspect = value; } }
-        public static Camera main { get { return (Camera)FindObjectsOfType(typeof(Camera)).FirstOrDefault(c => ((Camera)c).enabled && ((Camera)c).CompareTag("MainCamera")); } }
 
-        // Set by the caller, else made from fieldOfView, aspect and the clip planes (or orthographicSize).
+        // Set by the caller, else a perspective one made from fieldOfView, aspect and the clip planes.
         public Matrix4x4 projectionMatrix
         {
-            get
-            {
-                if (m_projection.HasValue) return m_projection.Value;
-                if (!orthographic) return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
-                float w = orthographicSize * aspect;
-                return Matrix4x4.Ortho(-w, w, -orthographicSize, orthographicSize, nearClipPlane, farClipPlane);
-            }
+            get { return m_projection ?? Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane); }
             set { m_projection = value; }
         }
-        public void ResetProjectionMatrix() { m_projection = null; }
-        public void ResetAspect() { m_aspect = null; }
         // World to view space: the inverse of the transform's matrix, then z flipped (view space looks down -z).
         public Matrix4x4 worldToCameraMatrix
         {
@@ -285,7 +273,6 @@ namespace UnityEngine
     public sealed class TextAsset : Object
     {
         internal byte[] m_bytes;
-        public TextAsset() { m_bytes = new byte[0]; }
         internal TextAsset(byte[] p_bytes) { m_bytes = p_bytes; }
         public string text { get { return System.Text.Encoding.UTF8.GetString(m_bytes); } }
         public byte[] bytes { get { return m_bytes; } }

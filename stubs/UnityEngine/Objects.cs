@@ -133,10 +133,10 @@ namespace UnityEngine
         }
 
         // Messages are methods found by name, private ones and those of base classes included, as Unity does.
-        static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         internal static MethodInfo FindMethod(Type p_type, string p_name)
         {
-            string key = p_type.AssemblyQualifiedName + ":" + p_name;
+            (Type, string) key = (p_type, p_name);
             MethodInfo m;
             lock (s_methods)
             {
@@ -183,8 +183,6 @@ namespace UnityEngine
 
         public Transform transform { get { return m_transform; } }
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string p_tag) { return tag == p_tag; }
         public bool activeSelf { get { return m_activeSelf; } }
         public bool activeInHierarchy { get { return m_activeSelf && !m_destroyed && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); } }
         public GameObject gameObject { get { return this; } }
@@ -204,7 +202,7 @@ namespace UnityEngine
             foreach (Component c in p_go.m_components.ToArray())
             {
                 MonoBehaviour b = c as MonoBehaviour;
-                if (b == null || b.gameObject != p_go) continue;
+                if (b == null) continue;
                 if (p_active) b.Activate(); else b.Deactivate(true);
             }
             foreach (Transform child in p_go.m_transform.m_children.ToArray())
@@ -293,7 +291,7 @@ namespace UnityEngine
             p_map[this] = l_clone;
             p_map[m_transform] = l_clone.m_transform;
             l_clone.m_activeSelf = m_activeSelf;
-            l_clone.layer = layer; l_clone.tag = tag;
+            l_clone.layer = layer;
             l_clone.m_transform.m_parent = p_parent;
             if (p_parent != null) p_parent.m_children.Add(l_clone.m_transform);
             l_clone.m_transform.localPosition = m_transform.localPosition;
@@ -320,7 +318,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject == null ? null : m_gameObject.transform; } }
         public override string name { get { return m_gameObject == null ? base.name : m_gameObject.name; } set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
         public Camera camera { get { return m_gameObject.camera; } }
         public Renderer renderer { get { return m_gameObject.renderer; } }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
@@ -332,7 +329,6 @@ namespace UnityEngine
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-        public bool CompareTag(string p_tag) { return m_gameObject.CompareTag(p_tag); }
 
         internal override void DestroyNow()
         {
@@ -376,7 +372,7 @@ namespace UnityEngine
 
         internal void Activate()
         {
-            if (Host.s_building) return;
+            if (Host.s_building || !gameObject.activeInHierarchy) return;
             object r;
             if (!m_awoken)
             {
