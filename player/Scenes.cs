@@ -43,7 +43,7 @@ public static class Scenes
         GameObject l_globals = Make("Globals");
         Add<GlobalAsyncActions>(l_globals);
         Add<GlobalWebServerBehaviour>(l_globals);
-        Add<ThemeManager>(l_globals);
+        // ThemeManager joins with the NGUI stand-in (its loading reaches the toolbar)
         Add<GlobalLastScriptForExit>(l_globals);
         ActivateAll();
     }

@@ -1,0 +1,91 @@
+// Issue 1 of 8: the first commit's own code running on the engine stand-in.
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void LayoutDescriptionIsParsedAndSavedBack()
+    {
+        MahjongLayout l_layout = new MahjongLayout();
+        Assert.True(l_layout.loadFromStringDescription("c4i0,0,0i2,0,0i0,2,0i2,0,1"));
+        Assert.Equal(4, l_layout.getCountOfTiles());
+        Assert.Equal(2, l_layout.getCountOfDepths());
+
+        MahjongLayout l_copy = new MahjongLayout();
+        Assert.True(l_copy.loadFromStringDescription(l_layout.saveToStringDescription()));
+        Assert.Equal(l_layout.saveToStringDescription(), l_copy.saveToStringDescription());
+        Assert.Equal(l_layout.computeCRC(), l_copy.computeCRC());
+        Assert.False(new MahjongLayout().loadFromStringDescription("c0"));
+    }
+
+    [Fact]
+    public void PreferencesAndPlayersSurviveARestart()
+    {
+        TestGame.NewRun();
+        UserPreferences.CreateAllPlayers();
+        PlayerDefinition l_player = UserPreferences.GetPlayerDefinition(UserPreferences.IDENTIFIER_PLAYER_2);
+        l_player.SetName("Alice");
+        UserPreferences.UpdatePlayerDefinition(UserPreferences.IDENTIFIER_PLAYER_2, l_player);
+        UserPreferences.SetCurrentPlayerID(UserPreferences.IDENTIFIER_PLAYER_2);
+        UserPreferences.SetLastLayoutPlayedIndex(7);
+        UserPreferences.SetCurrentDifficulty(StatisticEntry.Difficulty.DIFFICULTY_EXPERT);
+        Application.Quit();
+
+        TestGame.Restart();
+        Assert.Equal("Alice", UserPreferences.GetPlayerDefinition(UserPreferences.IDENTIFIER_PLAYER_2).GetName());
+        Assert.Equal("PLAYER1", UserPreferences.GetPlayerDefinition(UserPreferences.IDENTIFIER_PLAYER_1).GetName());
+        Assert.Equal(UserPreferences.IDENTIFIER_PLAYER_2, UserPreferences.GetCurrentPlayerID());
+        Assert.Equal(7, UserPreferences.GetLastLayoutPlayedIndex());
+        Assert.Equal(StatisticEntry.Difficulty.DIFFICULTY_EXPERT, UserPreferences.GetCurrentDifficulty());
+        Assert.False(UserPreferences.UpdatePlayerDefinition("PLAYER_9", l_player));
+    }
+
+    [Fact]
+    public void StatisticEntryIsWrittenAndReadBack()
+    {
+        TestGame.NewRun();
+        new GameObject("Globals").AddComponent<GlobalAsyncActions>();
+        StatisticEntry l_entry = StatisticEntry.CreateRandom("asian", "Layout 1");
+        StatisticsManager.Instance.AddPlayerStatisticEntry("PLAYER_0", l_entry);
+        bool? l_written = null;
+        StatisticsManager.Instance.WritePlayerStatistics("PLAYER_0", p_ok => l_written = p_ok);
+        Assert.True(TestGame.RunUntil(() => l_written != null));
+        Assert.True(l_written);
+
+        TestGame.Restart();
+        new GameObject("Globals").AddComponent<GlobalAsyncActions>();
+        PlayerStatistics l_read = null;
+        StatisticsManager.Instance.GetPlayerStatistics("PLAYER_0", p_stats => l_read = p_stats);
+        Assert.True(TestGame.RunUntil(() => l_read != null));
+        StatisticEntry l_back = Assert.Single(l_read.statistics);
+        Assert.Equal(l_entry.ToString(), l_back.ToString());
+        Assert.True(l_back.IsCRCValid());
+    }
+
+    [Fact]
+    public void ShippedThemeDescriptionIsParsed()
+    {
+        string l_path = Path.Combine(Application.dataPath, "Resources", "descriptions", "theme_asian_description.json");
+        JSONObject l_json = new JSONObject();
+        l_json.BuildFromString(File.ReadAllText(l_path));
+        ThemeStructure l_theme = new ThemeStructure(l_path, l_json);
+        Assert.True(l_theme.isValid());
+        Assert.Contains(l_theme.GetFilesDictionary().Keys, p_id => p_id.StartsWith(ThemeStructure.LAYOUT_IDENTIFIER_PREFIX));
+
+        JSONObject l_broken = new JSONObject();
+        l_broken.BuildFromString("{\"theme description\": {\"version\": 1}}");
+        Assert.False(new ThemeStructure("broken", l_broken).isValid());
+    }
+
+    [Fact]
+    public void SceneZeroRunsItsFirstFrames()
+    {
+        TestGame.NewRun();
+        Program.Start();
+        Host.Run(1f);
+        Assert.NotNull(Scenes.Find<SplashScreen>("SplashCamera"));
+        Assert.True(Scenes.Find("SplashPlane1").activeSelf);
+    }
+}
