@@ -18,7 +18,7 @@ namespace UnityEngine
 
         public static void RegisterScene(int p_index, Action p_builder) { s_scenes[p_index] = p_builder; }
 
-        // Runs the scene builder; the objects of the scenes loaded before are destroyed unless kept by DontDestroyOnLoad.
+        // Runs the scene builder (see RunBuilder); the objects of the scenes loaded before are destroyed unless kept by DontDestroyOnLoad.
         public static void LoadLevel(int p_index)
         {
             foreach (GameObject go in GameObject.s_all.ToArray())
@@ -31,8 +31,14 @@ namespace UnityEngine
             Action l_builder;
             if (!s_scenes.TryGetValue(p_index, out l_builder))
                 throw new ArgumentException("Level " + p_index + " couldn't be loaded because it has not been registered.");
-            l_builder();
+            // As a scene is loaded in Unity: the builder sets the fields first, then the scene's scripts get Awake and OnEnable.
+            s_building = true;
+            try { l_builder(); }
+            finally { s_building = false; }
+            foreach (MonoBehaviour b in MonoBehaviour.s_all.ToArray())
+                if (!b.m_awoken && b != null && b.gameObject.activeInHierarchy) b.Activate();
         }
+        internal static bool s_building;
 
         public static void Frame(float p_deltaTime)
         {
@@ -51,6 +57,11 @@ namespace UnityEngine
             Call("Update");
             Coroutine.ResumeAll(false);
             Call("LateUpdate");
+            // Nothing is drawn, but each enabled camera's scripts get OnPreRender as before a render.
+            foreach (Object l_camera in Object.FindObjectsOfType(typeof(Camera)))
+                if (((Camera)l_camera).enabled)
+                    foreach (MonoBehaviour b in ((Camera)l_camera).GetComponents<MonoBehaviour>())
+                        if (b.m_started && b.isActiveAndEnabled) b.CallMessage("OnPreRender");
             Coroutine.ResumeAll(true);
             Object.ProcessPendingDestroys();
             foreach (int l_level in s_pendingLevels.ToArray()) { s_pendingLevels.Remove(l_level); RunBuilder(l_level); }
@@ -72,6 +83,7 @@ namespace UnityEngine
             Object.ForgetAll();
             s_scenes.Clear();
             s_pendingLevels.Clear();
+            s_building = false;
             Time.time = Time.deltaTime = Time.fixedTime = 0f;
             Time.frameCount = 0;
             Input.Clear();
@@ -99,6 +111,7 @@ namespace UnityEngine
         internal readonly List<IEnumerator> m_stack = new List<IEnumerator>();
         internal bool m_done, m_endOfFrame;
         Func<bool> m_ready;
+        Coroutine m_waitFor;
 
         internal Coroutine(MonoBehaviour p_owner, IEnumerator p_routine, string p_name)
         {
@@ -108,7 +121,7 @@ namespace UnityEngine
 
         internal void Step()
         {
-            m_ready = null; m_endOfFrame = false;
+            m_ready = null; m_waitFor = null; m_endOfFrame = false;
             while (!m_done)
             {
                 IEnumerator l_top = m_stack[m_stack.Count - 1];
@@ -118,8 +131,10 @@ namespace UnityEngine
                 if (!l_more)
                 {
                     m_stack.RemoveAt(m_stack.Count - 1);
-                    if (m_stack.Count == 0) Stop();
-                    continue;
+                    if (m_stack.Count > 0) continue;
+                    Stop();
+                    foreach (Coroutine c in s_all.ToArray()) if (c.m_waitFor == this) c.Step();
+                    return;
                 }
                 object l_yielded = l_top.Current;
                 int l_frame = Time.frameCount;
@@ -131,7 +146,7 @@ namespace UnityEngine
                     m_ready = () => Time.frameCount > l_frame && Time.time >= l_end;
                 }
                 else if (l_yielded is WWW) { WWW l_www = (WWW)l_yielded; m_ready = () => Time.frameCount > l_frame && l_www.isDone; }
-                else if (l_yielded is Coroutine) { Coroutine l_other = (Coroutine)l_yielded; m_ready = () => l_other.m_done; }
+                else if (l_yielded is Coroutine) { m_waitFor = (Coroutine)l_yielded; m_ready = () => m_waitFor.m_done; }
                 else m_ready = () => Time.frameCount > l_frame;
                 return;
             }
@@ -158,7 +173,6 @@ namespace UnityEngine
         public static int frameCount { get; internal set; }
         // The host's clock: frames are simulated, so real time is the frame time.
         public static float realtimeSinceStartup { get { return time; } }
-        public static float timeSinceLevelLoad { get { return time; } }
     }
 
     public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
@@ -188,7 +202,7 @@ namespace UnityEngine
     public static class Input
     {
         static readonly bool[] s_buttons = new bool[3], s_buttonsDown = new bool[3], s_buttonsUp = new bool[3];
-        static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>(), s_keysUp = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysDown = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
         static Touch[] s_touches = new Touch[0];
 
@@ -199,10 +213,7 @@ namespace UnityEngine
         public static float GetAxis(string axisName) { float v; return s_axes.TryGetValue(axisName, out v) ? v : 0f; }
         public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return s_keysUp.Contains(key); }
-        public static bool anyKey { get { return s_keys.Count > 0 || s_buttons.Any(b => b); } }
         public static int touchCount { get { return s_touches.Length; } }
-        public static Touch[] touches { get { return (Touch[])s_touches.Clone(); } }
         public static Touch GetTouch(int index) { return s_touches[index]; }
 
         public static void SetMousePosition(Vector3 p_position) { mousePosition = p_position; }
@@ -214,14 +225,14 @@ namespace UnityEngine
         public static void SetAxis(string p_axisName, float p_value) { s_axes[p_axisName] = p_value; }
         public static void SetKey(KeyCode p_key, bool p_down)
         {
-            if (p_down ? s_keys.Add(p_key) : s_keys.Remove(p_key)) (p_down ? s_keysDown : s_keysUp).Add(p_key);
+            if (p_down ? s_keys.Add(p_key) : s_keys.Remove(p_key)) { if (p_down) s_keysDown.Add(p_key); }
         }
         public static void SetTouches(params Touch[] p_touches) { s_touches = p_touches ?? new Touch[0]; }
 
         internal static void EndFrame()
         {
             Array.Clear(s_buttonsDown, 0, 3); Array.Clear(s_buttonsUp, 0, 3);
-            s_keysDown.Clear(); s_keysUp.Clear(); s_axes.Clear();
+            s_keysDown.Clear(); s_axes.Clear();
             s_touches = new Touch[0];
         }
         internal static void Clear()
@@ -285,7 +296,6 @@ namespace UnityEngine
                 return l_path;
             }
         }
-        public static string temporaryCachePath { get { return persistentDataPath; } }
 
         public static RuntimePlatform platform
         {
@@ -295,8 +305,6 @@ namespace UnityEngine
                 return OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
             }
         }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
         public static SystemLanguage systemLanguage
         {
             get
@@ -322,11 +330,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine("Exception: " + exception); }
     }
 
@@ -360,13 +365,10 @@ namespace UnityEngine
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { Values.Remove(key); }
-        public static void DeleteAll() { Values.Clear(); }
         public static void SetInt(string key, int value) { Values[key] = value; }
         public static void SetFloat(string key, float value) { Values[key] = value; }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
-        public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { object v; return Values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue; }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { object v; return Values.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { object v; return Values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
