@@ -57,7 +57,8 @@ static class GameServer
         l_listener.Prefixes.Add("http://127.0.0.1:" + l_port + "/");
         l_listener.Prefixes.Add("http://localhost:" + l_port + "/");
         l_listener.Start();
-        Console.WriteLine("Game server stand-in on http://127.0.0.1:" + l_port + "/, data in " + dataFile + ", bundles: " + string.Join(", ", bundles.Keys));
+        Console.WriteLine("Game server stand-in on http://127.0.0.1:" + l_port + "/, data in " + dataFile + " (" + players.Count + " players, "
+            + statistics.Count + " statistics, " + sessions + " sessions), bundles: " + string.Join(", ", bundles.Keys));
         while (true)
         {
             HttpListenerContext l_context = l_listener.GetContext();
