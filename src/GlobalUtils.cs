@@ -205,7 +205,7 @@ public static class GlobalUtils
         return false;
     }
 
-    public static bool isLayoutFile(string p_path) { return EndsWith(p_path, "_layout.txt"); }
+    public static bool isLayoutFile(string p_path) { return EndsWith(p_path, ".txt") && FilesUtils.ExtractFileName(p_path).StartsWith("layout_"); }
     public static bool isArrivalCurveFile(string p_path) { return EndsWith(p_path, "_curve.txt"); }
     public static bool isTextureFile(string p_path) { return EndsWith(p_path, ".png", ".jpg"); }
     public static bool isAudioFile(string p_path) { return EndsWith(p_path, ".wav", ".ogg", ".mp3"); }

@@ -274,7 +274,7 @@ public class ThemeStructure : JSONBuilder
 	public Dictionary<String, string> GetFilesDictionary(){ return files; }
 	public Dictionary<String, int> GetIntValuesDictionary(){ return intValues; }
 	public Dictionary<String, float> GetFloatValuesDictionary(){ return floatValues; }
-	public string GetHttpFilesRoot(){ return httpFilesRoot; }
+	public string GetHttpFilesRoot(){ return new Uri(new Uri(GlobalUtils.SERVER_PATH_FOR_STATS_PAGES), httpFilesRoot).ToString(); }
 	public string GetIcon(){ return icon; }
 	public Dictionary<String, KeyValuePair<String, String>> GetInfos(){ return infos; }
 	public string GetPreview(){ return preview; }

@@ -86,7 +86,7 @@ public class WWWIP
 	// Android and iOS do not support slash URL but adding a slash at the end of path prevent from 
 	// from downloading/updating assetbundle EVERY time the game is launched.
 	public static string ReplaceSlashsWithBackslashsIfNeeded(string p_s) {
-        if (p_s.Contains("/")){
+        if (System.IO.Path.DirectorySeparatorChar == '\\' && p_s.Contains("/")){
             string pp = p_s.Replace("/", "\\"); // sometimes it is required to use backslash
             if (pp.StartsWith("file:")){
                 pp = pp.Replace("file:\\\\", "file://"); // and sometimes not
