@@ -4,6 +4,6 @@ using UnityEngine;
 
 public class Fisheye : MonoBehaviour
 {
-	public float strengthX = 0.05f;
-	public float strengthY = 0.05f;
+	public float strengthX;
+	public float strengthY;
 }
