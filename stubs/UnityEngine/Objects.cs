@@ -13,9 +13,6 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 
     public class Object
     {
@@ -91,23 +88,16 @@ namespace UnityEngine
         // Scene objects only when their game object is active, as in Unity.
         public static Object[] FindObjectsOfType(Type type)
         {
-            return AllLive().Where(o => type.IsInstanceOfType(o) && !(o is Component && !((Component)o).gameObject.activeInHierarchy)
-                && !(o is GameObject && !((GameObject)o).activeInHierarchy)).ToArray();
+            return AllLive().Where(o =>
+            {
+                GameObject go = o is Component ? ((Component)o).gameObject : o as GameObject;
+                return type.IsInstanceOfType(o) && (go != null ? go.activeInHierarchy : !(o is Component));
+            }).ToArray();
         }
         public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-        public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
-        public static Object Instantiate(Object original) { return Instantiate(original, null); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object l_clone = Instantiate(original, null);
-            Transform t = l_clone is GameObject ? ((GameObject)l_clone).transform : ((Component)l_clone).transform;
-            t.position = position; t.rotation = rotation;
-            return l_clone;
-        }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-        static Object Instantiate(Object original, object unused)
+        // A copy of an asset, or of a whole game object with its children and scripts (their references inside the copy follow it).
+        public static Object Instantiate(Object original)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             Component c = original as Component;
@@ -143,10 +133,10 @@ namespace UnityEngine
         }
 
         // Messages are methods found by name, private ones and those of base classes included, as Unity does.
-        static readonly Dictionary<string, MethodInfo> s_methods = new Dictionary<string, MethodInfo>();
+        static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
         internal static MethodInfo FindMethod(Type p_type, string p_name)
         {
-            string key = p_type.AssemblyQualifiedName + ":" + p_name;
+            (Type, string) key = (p_type, p_name);
             MethodInfo m;
             lock (s_methods)
             {
@@ -193,16 +183,11 @@ namespace UnityEngine
 
         public Transform transform { get { return m_transform; } }
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string p_tag) { return tag == p_tag; }
         public bool activeSelf { get { return m_activeSelf; } }
         public bool activeInHierarchy { get { return m_activeSelf && !m_destroyed && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy); } }
         public GameObject gameObject { get { return this; } }
         public Camera camera { get { return GetComponent<Camera>(); } }
         public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Light light { get { return GetComponent<Light>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 
         public void SetActive(bool value)
         {
@@ -217,7 +202,7 @@ namespace UnityEngine
             foreach (Component c in p_go.m_components.ToArray())
             {
                 MonoBehaviour b = c as MonoBehaviour;
-                if (b == null || b.gameObject != p_go) continue;
+                if (b == null) continue;
                 if (p_active) b.Activate(); else b.Deactivate(true);
             }
             foreach (Transform child in p_go.m_transform.m_children.ToArray())
@@ -238,9 +223,7 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return m_components.OfType<T>().FirstOrDefault(); }
         public Component GetComponent(Type type) { return m_components.FirstOrDefault(type.IsInstanceOfType); }
-        public Component GetComponent(string type) { return m_components.FirstOrDefault(c => c.GetType().Name == type); }
         public T[] GetComponents<T>() { return m_components.OfType<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return m_components.Where(type.IsInstanceOfType).ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>(false).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -255,12 +238,6 @@ namespace UnityEngine
             p_result.AddRange(p_go.m_components.OfType<T>());
             foreach (Transform child in p_go.m_transform.m_children) Collect(child.gameObject, p_includeInactive, p_result);
         }
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default(T);
-        }
-
         public void SendMessage(string methodName) { SendMessage(methodName, null, false, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, true, SendMessageOptions.RequireReceiver); }
         public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, false, options); }
@@ -276,13 +253,6 @@ namespace UnityEngine
             if (!l_received && p_options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + p_name + " has no receiver!");
         }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            if (!activeInHierarchy) return;
-            SendMessage(methodName, value, true, SendMessageOptions.DontRequireReceiver);
-            foreach (Transform child in m_transform.m_children.ToArray()) child.gameObject.BroadcastMessage(methodName, value, options);
-        }
-
         // Active objects only, by name or by a path of names ("a/b", "/root/b").
         public static GameObject Find(string name)
         {
@@ -321,7 +291,7 @@ namespace UnityEngine
             p_map[this] = l_clone;
             p_map[m_transform] = l_clone.m_transform;
             l_clone.m_activeSelf = m_activeSelf;
-            l_clone.layer = layer; l_clone.tag = tag;
+            l_clone.layer = layer;
             l_clone.m_transform.m_parent = p_parent;
             if (p_parent != null) p_parent.m_children.Add(l_clone.m_transform);
             l_clone.m_transform.localPosition = m_transform.localPosition;
@@ -348,24 +318,17 @@ namespace UnityEngine
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject == null ? null : m_gameObject.transform; } }
         public override string name { get { return m_gameObject == null ? base.name : m_gameObject.name; } set { if (m_gameObject != null) m_gameObject.name = value; else base.name = value; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
         public Camera camera { get { return m_gameObject.camera; } }
         public Renderer renderer { get { return m_gameObject.renderer; } }
-        public Collider collider { get { return m_gameObject.collider; } }
-        public Light light { get { return m_gameObject.light; } }
-        public AudioSource audio { get { return m_gameObject.audio; } }
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
         public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
         public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
         public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.BroadcastMessage(methodName, value, options); }
-        public bool CompareTag(string p_tag) { return m_gameObject.CompareTag(p_tag); }
 
         internal override void DestroyNow()
         {
@@ -409,7 +372,7 @@ namespace UnityEngine
 
         internal void Activate()
         {
-            if (Host.s_building) return;
+            if (Host.s_building || !gameObject.activeInHierarchy) return;
             object r;
             if (!m_awoken)
             {
@@ -470,11 +433,6 @@ namespace UnityEngine
             foreach (Coroutine c in Coroutine.s_all.ToArray())
                 if (c.m_owner == this && c.m_name == methodName) c.Stop();
         }
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (Coroutine c in Coroutine.s_all.ToArray())
-                if (c.m_owner == this && c.m_stack.Count > 0 && c.m_stack.Last() == routine) c.Stop();
-        }
         public void StopAllCoroutines()
         {
             foreach (Coroutine c in Coroutine.s_all.ToArray()) if (c.m_owner == this) c.Stop();
@@ -526,9 +484,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string p_name) { return Find(p_name); }
-        public bool IsChildOf(Transform p_parent) { for (Transform t = this; t != null; t = t.m_parent) if (t == p_parent) return true; return false; }
-        public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.parent = null; }
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -552,13 +507,9 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return m_parent == null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale); } }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z), Space.Self); }
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
