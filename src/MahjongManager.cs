@@ -337,6 +337,7 @@ public class MahjongManager : MonoBehaviour, IMessageObserver
 			if (mahjongGrid.commandShuffle())
 			{
 				l_dispatcher.postMessage(MessageMahjongGameIsBeingShuffled.Create());
+				l_dispatcher.postMessage(MessageMahjongUpdateTilesUV.Create());
 			}
 			else
 			{
@@ -356,6 +357,7 @@ public class MahjongManager : MonoBehaviour, IMessageObserver
 			_comboCount = 0;
 			_lastAssociationTime = -COMBO_DELAY;
 			MessageDispatcher.Instance.postMessage(MessageMahjongEventNewUndo.Create(mahjongGrid.resultLastUndoTile1, mahjongGrid.resultLastUndoTile2));
+			MessageDispatcher.Instance.postMessage(MessageMahjongUpdateTilesUV.Create());
 			MessageDispatcher.Instance.postMessage(MessageMahjongAddScore.Create(-l_score));
 			MessageDispatcher.Instance.postMessage(MessageMahjongGameScoreUpdated.Create(_currentScore));
 		}
