@@ -56,7 +56,11 @@ public static class Scenes
         ActivateAll();
     }
 
-    private static GameObject Make(string p_name, GameObject p_parent = null, bool p_active = true)
+    /// <summary>
+    /// A new object of the scene being built, inactive until the scene is complete (so that every field is set
+    /// before Awake); p_active says whether it is active then.
+    /// </summary>
+    public static GameObject Make(string p_name, GameObject p_parent = null, bool p_active = true)
     {
         GameObject l_object = new GameObject(p_name);
         l_object.SetActive(false);
@@ -72,7 +76,7 @@ public static class Scenes
         return l_object;
     }
 
-    private static T Add<T>(GameObject p_object) where T : Component
+    public static T Add<T>(GameObject p_object) where T : Component
     {
         return p_object.AddComponent<T>();
     }
