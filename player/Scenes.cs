@@ -6,6 +6,10 @@ using UnityEngine;
 
 public static class Scenes
 {
+    // Where the game camera stands so that the board, centred on the world's origin, is in the middle of the
+    // screen through MahjongCameraProjection's projection.
+    public static readonly Vector3 GAME_CAMERA_POSITION = new Vector3(-634f, 483f, -1000f);
+
     private static Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
     private static List<GameObject> toActivate = new List<GameObject>();
 
@@ -53,6 +57,53 @@ public static class Scenes
     /// </summary>
     public static void BuildScene1()
     {
+        GameObject l_cameraObject = Make("GameCamera");
+        l_cameraObject.transform.position = GAME_CAMERA_POSITION;
+        Camera l_camera = Add<Camera>(l_cameraObject);
+        Add<BackgroundImageBehaviour>(l_cameraObject);
+        GameObject[] l_fxSources = new GameObject[4];
+        for (int l_i = 0; l_i < l_fxSources.Length; ++l_i)
+        {
+            l_fxSources[l_i] = Make("FxAudio" + l_i);
+            Add<AudioSource>(l_fxSources[l_i]);
+        }
+        GameObject l_music = Make("MusicAudio");
+        Add<AudioSource>(l_music);
+
+        GameObject l_toolbar = UiScene.Build(l_camera, l_fxSources, l_music);
+
+        GameObject l_particles = Make("Particles", null, false);
+        Add<MeshFilter>(l_particles);
+        Add<MeshRenderer>(l_particles);
+        Add<ParticlesMeshDragon>(l_particles);
+        MahjongManager l_manager = Add<MahjongManager>(Make("Mahjong"));
+        l_manager.gameCamera = l_camera;
+        l_manager.mainToolBar = l_toolbar;
+        l_manager.particles = l_particles;
+        l_manager.fxAudioSourceArray = l_fxSources;
+        l_manager.musicAudioSource = l_music;
+
+        GameObject l_tiles = Make("Tiles");
+        Add<TilesBehaviour>(l_tiles).boardCamera = l_camera;
+        GameObject l_symbols = Make("Symbols");
+        Add<SymbolsBehaviour>(l_symbols).boardCamera = l_camera;
+        Add<TargetsBehaviour>(Make("Targets"));
+        Add<RestCountBehaviour>(Make("RestCount"));
+        Add<ShadowBehaviour>(Make("Shadows"));
+        ArrivalCurveBehaviour l_arrival = Add<ArrivalCurveBehaviour>(Make("Arrival"));
+        l_arrival.tilesObject = l_tiles;
+        l_arrival.symbolsObject = l_symbols;
+        GameObject l_tilesLight = Make("TilesLight");
+        Add<Light>(l_tilesLight);
+        Add<TilesLightBehaviour>(l_tilesLight);
+        GameObject l_bumpLight = Make("BumpLight");
+        Add<Light>(l_bumpLight);
+        Add<BumpLightBehaviour>(l_bumpLight);
+        Add<SinMovement_QR2>(l_bumpLight);
+
+        // The files' loader shows its progress on the toolbar; the start then asks it for the theme.
+        Add<GlobalFilesBehaviour>(Make("GlobalFiles")).mainToolBar = l_toolbar;
+        Add<GlobalFirstScript>(Make("GlobalFirst"));
         ActivateAll();
     }
 

@@ -8,6 +8,11 @@ public class GlobalFirstScript : MonoBehaviour {
 	
 	void Awake ()
 	{
+		UserPreferences.CreateAllPlayers();
+		UserPreferences.SetVersionIntoRegistry();
+		UserPreferences.SetUnityVersionIntoRegistry();
+		ThemeManager.Instance.loadDefaultTextures();
+		ThemeManager.Instance.loadAvailableThemes();
 	}
 	
 }

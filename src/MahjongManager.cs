@@ -25,9 +25,9 @@ public class MahjongManager : MonoBehaviour, IMessageObserver
 	public GameObject musicAudioSource;
 
 	// Board geometry: a tile of grid coordinates (x, y, z) is centred at start + inc * (x, y, z).
-	public float l_xInc = 26f;
-	public float l_yInc = -34f;
-	public float l_zInc = -10f;
+	public float l_xInc = 40f;
+	public float l_yInc = -52f;
+	public float l_zInc = -12f;
 	public float l_xStart;
 	public float l_yStart;
 	public float l_zStart;

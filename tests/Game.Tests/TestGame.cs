@@ -1,6 +1,7 @@
 // Test helper: each test runs the game in its own persistent data folder, with the engine and the
 // game's singletons as a fresh start would find them.
 using System;
+using System.Collections;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -28,9 +29,72 @@ public static class TestGame
     public static void Restart()
     {
         Host.Reset();
-        foreach (Type l_type in new[] { typeof(MessageDispatcher), typeof(UserPreferences), typeof(StatisticsManager) })
+        typeof(UserPreferences).TypeInitializer.Invoke(null, null);
+        // The two singletons' instances stay (static readonly): their contents are emptied.
+        Clear(MessageDispatcher.Instance, "observers");
+        Clear(StatisticsManager.Instance, "playersStatistics");
+    }
+
+    private static void Clear(object p_singleton, string p_dictionary)
+    {
+        ((IDictionary)p_singleton.GetType().GetField(p_dictionary, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(p_singleton)).Clear();
+    }
+
+    /// <summary>
+    /// A fresh run of the player's scenes until the first game is dealt and its tiles have arrived.
+    /// </summary>
+    public static MahjongManager StartPlayer()
+    {
+        NewRun();
+        Program.Start();
+        Xunit.Assert.True(RunUntil(() => MahjongManager.Instance != null && MahjongManager.Instance.GetCurrentTime() > 0f, 30f));
+        return MahjongManager.Instance;
+    }
+
+    /// <summary>
+    /// Deals the layout description with the seed through the controller's messages; returns once the tiles have
+    /// arrived and the clock runs.
+    /// </summary>
+    public static MahjongGrid Deal(string p_layout, int p_seed)
+    {
+        MessageDispatcher.Instance.postMessage(MessageLoadNewGameLayout.Create(0, "Test", p_layout));
+        MessageDispatcher.Instance.postMessage(MessageCreateNewGameFromCurrentLayout.Create(p_seed));
+        Xunit.Assert.True(RunUntil(() => MahjongManager.Instance.GetCurrentTime() > 0f));
+        return MahjongManager.Instance.mahjongGrid;
+    }
+
+    /// <summary>
+    /// A click of the player on the tile's centre, as seen through the game camera.
+    /// </summary>
+    public static void ClickTile(int p_tile)
+    {
+        MahjongManager l_manager = MahjongManager.Instance;
+        MahjongGrid l_grid = l_manager.mahjongGrid;
+        Vector3 l_screen = l_manager.gameCamera.WorldToScreenPoint(new Vector3(
+            l_manager.l_xStart + l_manager.l_xInc * l_grid.getXOfTileAt(p_tile),
+            l_manager.l_yStart + l_manager.l_yInc * l_grid.getYOfTileAt(p_tile),
+            l_manager.l_zStart + l_manager.l_zInc * l_grid.getZOfTileAt(p_tile)));
+        Program.Execute(string.Format(System.Globalization.CultureInfo.InvariantCulture, "click {0} {1}", l_screen.x, l_screen.y));
+    }
+
+    /// <summary>
+    /// The types of the messages posted while it is attached.
+    /// </summary>
+    public class Recorder : IMessageObserver
+    {
+        public System.Collections.Generic.List<Type> posted = new System.Collections.Generic.List<Type>();
+
+        public Recorder(params Type[] p_types)
         {
-            l_type.TypeInitializer.Invoke(null, null);
+            foreach (Type l_type in p_types)
+            {
+                MessageDispatcher.Instance.attachObserver(this, l_type);
+            }
+        }
+
+        void IMessageObserver.OnMessage(IMessage p_msg)
+        {
+            posted.Add(p_msg.GetType());
         }
     }
 
