@@ -2,7 +2,8 @@
 // their widgets, the score panel and the bottom line. Every object is named (Scenes.Find); a button names the
 // receiver and the method that a click sends to it, as the inspector does.
 // The engine stand-in gives Awake in the order the components were added: every dialog gets its component
-// before MainToolbarController, whose Awake then hides the panels.
+// before MainToolbarController, whose Awake then hides the panels. The view and registration panels start
+// inactive: they observe nothing, and their OnEnable reads the loaded theme or opens the registration address.
 using UnityEngine;
 
 public static class UiScene
@@ -198,7 +199,7 @@ public static class UiScene
         Button("SoundClose", l_soundPanel, "dialog.button.close", l_soundPanel, "CloseDialog");
 
         // View.
-        GameObject l_viewPanel = Panel("ViewDialog");
+        GameObject l_viewPanel = Panel("ViewDialog", false);
         DialogView l_view = Scenes.Add<DialogView>(l_viewPanel);
         l_view.mainToolBar = l_toolbar;
         Label("ViewTitle", l_viewPanel, "dialog.view.title");
@@ -257,7 +258,7 @@ public static class UiScene
         Button("QuitCancel", l_quitPanel, "dialog.button.cancel", l_quitPanel, "CloseDialog");
 
         // Registration.
-        GameObject l_registerPanel = Panel("RegisterDialog");
+        GameObject l_registerPanel = Panel("RegisterDialog", false);
         DialogRegistration l_register = Scenes.Add<DialogRegistration>(l_registerPanel);
         l_register.mainToolbar = l_toolbar;
         l_register.playerStatisticsEvaluator = l_evaluatorObject;
@@ -289,7 +290,7 @@ public static class UiScene
 
         // Bottom information line.
         GameObject l_bottomLine = Panel("BottomLine");
-        Label("BottomLineText", l_bottomLine, null);
+        Scenes.Add<UILocalize>(Label("BottomLineText", l_bottomLine, null).gameObject);
         Scenes.Add<BottomLineController>(l_bottomLine).progressCircleToRotate = Scenes.Add<UISprite>(Scenes.Make("BottomLineProgress", l_bottomLine));
 
         // The toolbar itself, last, so that its Awake hides the panels after theirs.
@@ -342,9 +343,9 @@ public static class UiScene
         return l_toolbar;
     }
 
-    private static GameObject Panel(string p_name)
+    private static GameObject Panel(string p_name, bool p_active = true)
     {
-        GameObject l_panel = Scenes.Make(p_name, root);
+        GameObject l_panel = Scenes.Make(p_name, root, p_active);
         Scenes.Add<UIPanel>(l_panel);
         return l_panel;
     }

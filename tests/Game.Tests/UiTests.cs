@@ -1,53 +1,60 @@
-// Issue 2 of 8: scene 1's user interface through the player's commands and the game's own dialogs.
+// Issue 2 of 8: scene 1's user interface, driven through the player's commands as a user would.
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class UiTests
 {
-	private static void StartUi()
+	[Fact]
+	public void NewGameQuestionDealsAgainOnlyOnYes()
 	{
-		Host.RegisterScene(1, () =>
-		{
-			GameObject l_camera = Scenes.Make("GameCamera");
-			Scenes.Add<Camera>(l_camera);
-			GameObject[] l_fx = { Scenes.Make("FxAudio0") };
-			Scenes.Add<AudioSource>(l_fx[0]);
-			GameObject l_music = Scenes.Make("MusicAudio");
-			Scenes.Add<AudioSource>(l_music);
-			UiScene.Build(l_camera.GetComponent<Camera>(), l_fx, l_music);
-			Scenes.BuildScene1();
-		});
-		new GameObject("Globals").AddComponent<GlobalAsyncActions>();
-		Host.LoadLevel(1);
+		MahjongGrid l_first = TestGame.StartPlayer().mahjongGrid;
+		Program.Execute("send MainToolbar OnButtonStartNewGame");
+		Assert.Contains("MessageBoxBody: Do you want to start a new game?", ScreenView.Describe());
+		Program.Execute("send MessageBoxNo OnClick");
 		Host.Run(1f);
+		Assert.DoesNotContain("== MessageBox", ScreenView.Describe());
+		Assert.Same(l_first, MahjongManager.Instance.mahjongGrid);
+
+		Program.Execute("send MainToolbar OnButtonStartNewGame");
+		Program.Execute("send MessageBoxYes OnClick");
+		Assert.True(TestGame.RunUntil(() => MahjongManager.Instance.mahjongGrid != l_first));
+	}
+
+	[Fact]
+	public void ShownClickPositionSelectsItsTile()
+	{
+		MahjongGrid l_grid = TestGame.StartPlayer().mahjongGrid;
+		Match l_free = Regex.Match(ScreenView.Describe(), @"tile (\d+) \d+ \d+ free click (\d+ \d+)");
+		Assert.True(l_free.Success);
+		Program.Execute("click " + l_free.Groups[2].Value);
+		Assert.Equal(int.Parse(l_free.Groups[1].Value), l_grid.getSelectedTile());
 	}
 
 	[Fact]
 	public void SoundVolumesGoToTheSourcesAndAreSaved()
 	{
-		TestGame.NewRun();
-		StartUi();
+		TestGame.StartPlayer();
 		Program.Execute("send MainToolbar OpenSoundDialog");
 		Program.Execute("type SoundFxSlider 0.3");
 		Program.Execute("type SoundMusicSlider 0.6");
 		Assert.Contains("SoundFxValue: 30% | Music | SoundMusicValue: 60%", ScreenView.Describe());
-		Assert.Equal(0.3f, Scenes.Find<AudioSource>("FxAudio0").volume, 3);
+		Assert.Equal(0.3f, Scenes.Find<AudioSource>("FxAudio3").volume, 3);
 		Assert.Equal(0.6f, Scenes.Find<AudioSource>("MusicAudio").volume, 3);
 		Program.Execute("send SoundDialog CloseDialog");
 
 		TestGame.Restart();
-		StartUi();
-		Assert.Equal(30, UserPreferences.GetLastFxVolume());
+		Program.Start();
+		Assert.True(TestGame.RunUntil(() => Scenes.Find("SoundDialog") != null));
 		Program.Execute("send MainToolbar OpenSoundDialog");
-		Assert.Contains("SoundMusicSlider 0.60", ScreenView.Describe());
+		Assert.Contains("SoundFxSlider 0.30", ScreenView.Describe());
 		Assert.Equal(60, UserPreferences.GetLastMusicVolume());
 	}
 
 	[Fact]
 	public void WrongSerialsGetTheAlertAndTheThirdClosesTheDialog()
 	{
-		TestGame.NewRun();
-		StartUi();
+		TestGame.StartPlayer();
 		Program.Execute("send MainToolbar OpenRegisterDialog");
 		Program.Execute("type RegisterSerial 0000");
 		for (int l_try = 0; l_try < 2; ++l_try)
@@ -69,11 +76,10 @@ public class UiTests
 	[Fact]
 	public void EveryLocalizedLabelHasItsText()
 	{
-		TestGame.NewRun();
-		StartUi();
-		foreach (UILocalize l_localize in Object.FindObjectsOfType(typeof(UILocalize)))
+		TestGame.StartPlayer();
+		foreach (UILocalize l_localize in Scenes.Find("UIRoot").GetComponentsInChildren<UILocalize>(true))
 		{
-			Assert.NotEqual(l_localize.key, Localization.instance.Get(l_localize.key));
+			Assert.True(l_localize.key == null || Localization.instance.Get(l_localize.key) != l_localize.key, l_localize.key);
 		}
 	}
 }
