@@ -116,7 +116,8 @@ public static class ScreenView
             }
             else if (l_label != null && !string.IsNullOrEmpty(l_label.text) && l_label.alpha > 0f)
             {
-                l_labels.Add((l_object.GetComponent<UILocalize>() != null ? string.Empty : l_object.name + ": ") + l_label.text.Replace("\n", " "));
+                l_labels.Add((l_object.GetComponent<UILocalize>() != null ? string.Empty : l_object.name + ": ") + l_label.text.Replace("\n", " ")
+                    + (l_label.color.r > 0.5f && l_label.color.g < 0.5f ? " (red)" : string.Empty));
             }
         }
         if (l_labels.Count > 0)
