@@ -64,6 +64,10 @@ public static class Program
                 Input.SetMouseButton(0, false);
                 Host.Frame(STEP);
                 break;
+            case "tap":
+                Input.SetTouches(new Touch { position = new Vector2(Number(l_words[1]), Number(l_words[2].Split(' ')[0])), phase = TouchPhase.Began, tapCount = 1 });
+                Host.Frame(STEP);
+                break;
             case "drag":
                 Input.SetMouseButton(1, true);
                 Input.SetAxis("Mouse X", Number(l_words[1]));
