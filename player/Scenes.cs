@@ -70,13 +70,14 @@ public static class Scenes
         GameObject l_music = Make("MusicAudio");
         Add<AudioSource>(l_music);
 
+        // The controller's Awake comes before the dialogs' so that it sees the first theme loaded first.
+        MahjongManager l_manager = Add<MahjongManager>(Make("Mahjong"));
         GameObject l_toolbar = UiScene.Build(l_camera, l_fxSources, l_music);
 
         GameObject l_particles = Make("Particles", null, false);
         Add<MeshFilter>(l_particles);
         Add<MeshRenderer>(l_particles);
         Add<ParticlesMeshDragon>(l_particles);
-        MahjongManager l_manager = Add<MahjongManager>(Make("Mahjong"));
         l_manager.gameCamera = l_camera;
         l_manager.mainToolBar = l_toolbar;
         l_manager.particles = l_particles;
