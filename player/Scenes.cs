@@ -8,7 +8,7 @@ public static class Scenes
 {
     // Where the game camera stands so that the board, centred on the world's origin, is in the middle of the
     // screen through MahjongCameraProjection's projection.
-    public static readonly Vector3 GAME_CAMERA_POSITION = new Vector3(-634f, 483f, -1000f);
+    public static readonly Vector3 GAME_CAMERA_POSITION = new Vector3(-407f, 313f, -1000f);
 
     private static Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
     private static List<GameObject> toActivate = new List<GameObject>();
