@@ -70,9 +70,13 @@ public static class Scenes
         GameObject l_music = Make("MusicAudio");
         Add<AudioSource>(l_music);
 
-        // The controller's Awake comes before the dialogs' so that it sees the first theme loaded first.
+        // Awake comes in this order: the files' loader (it shows its progress on the toolbar), the start (players,
+        // version, textures, themes), then the controller, before the dialogs so that it sees the first theme first.
+        GlobalFilesBehaviour l_files = Add<GlobalFilesBehaviour>(Make("GlobalFiles"));
+        Add<GlobalFirstScript>(Make("GlobalFirst"));
         MahjongManager l_manager = Add<MahjongManager>(Make("Mahjong"));
         GameObject l_toolbar = UiScene.Build(l_camera, l_fxSources, l_music);
+        l_files.mainToolBar = l_toolbar;
 
         GameObject l_particles = Make("Particles", null, false);
         Add<MeshFilter>(l_particles);
@@ -102,9 +106,6 @@ public static class Scenes
         Add<BumpLightBehaviour>(l_bumpLight);
         Add<SinMovement_QR2>(l_bumpLight);
 
-        // The files' loader shows its progress on the toolbar; the start then asks it for the theme.
-        Add<GlobalFilesBehaviour>(Make("GlobalFiles")).mainToolBar = l_toolbar;
-        Add<GlobalFirstScript>(Make("GlobalFirst"));
         ActivateAll();
     }
 
