@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Reflection;
 using System.Text;
 using UnityEngine;
 
@@ -40,6 +41,7 @@ public static class ScreenView
         if (l_manager != null && l_manager.mahjongGrid != null)
         {
             MahjongGrid l_grid = l_manager.mahjongGrid;
+            DescribeSoundsAndAnimations(l_text);
             l_text.AppendLine("== board: " + l_grid.commandGetCountOfRestingTiles() + " tiles resting (index type value free|blocked, click x y)");
             for (int l_i = 0, l_count = l_grid.getCountOfTiles(); l_i < l_count; ++l_i)
             {
@@ -54,6 +56,37 @@ public static class ScreenView
             }
         }
         return l_text.ToString();
+    }
+
+    /// <summary>
+    /// What the audio sources played last, and the tiles' boards that show an event now (the renderers' animations).
+    /// </summary>
+    private static void DescribeSoundsAndAnimations(StringBuilder p_text)
+    {
+        List<string> l_sounds = new List<string>();
+        foreach (string l_name in new[] { "FxAudio0", "FxAudio1", "FxAudio2", "FxAudio3", "MusicAudio" })
+        {
+            AudioSource l_source = Scenes.Find<AudioSource>(l_name);
+            if (l_source != null && l_source.lastPlayedClip != null)
+            {
+                l_sounds.Add(l_name + " " + l_source.lastPlayedClip.name + " " + (int)(l_source.lastPlayedVolume * 100f) + "%");
+            }
+        }
+        p_text.AppendLine("== sounds played last: " + string.Join(" | ", l_sounds));
+        List<string> l_events = new List<string>();
+        TilesBehaviour l_tiles = Scenes.Find<TilesBehaviour>("Tiles");
+        foreach (string l_field in new[] { "dynamicBoardsTransparents", "dynamicBoardsOpaques", "dynamicBoardsCombos" })
+        {
+            MahjongRenderingComponent[] l_boards = l_tiles != null ? (MahjongRenderingComponent[])typeof(TilesBehaviour).GetField(l_field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(l_tiles) : null;
+            foreach (MahjongRenderingComponent l_board in l_boards ?? new MahjongRenderingComponent[0])
+            {
+                if (l_board.gameObject != null && l_board.gameObject.activeSelf)
+                {
+                    l_events.Add(l_board.eventConcerned.ToString().Replace("BOARD_EVENT_", "").ToLowerInvariant() + " " + l_board.tile1 + (l_board.tile2 >= 0 ? "+" + l_board.tile2 : ""));
+                }
+            }
+        }
+        p_text.AppendLine("== shown on the board: " + string.Join(" | ", l_events));
     }
 
     /// <summary>
