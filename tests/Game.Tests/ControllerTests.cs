@@ -8,13 +8,17 @@ public class ControllerTests
     private const string ROW = "c4i0,0,0i2,0,0i4,0,0i6,0,0";
 
     [Fact]
-    public void StartDealsTheFirstLayoutOfTheTheme()
+    public void StartLoadsTheThemeAndDealsTheLastPlayedLayoutAtScoreZero()
     {
-        MahjongManager l_manager = TestGame.StartPlayer();
+        TestGame.NewRun();
+        UserPreferences.SetLastLayoutPlayedName("Bridge");
+        Program.Start();
+        Assert.True(TestGame.RunUntil(() => MahjongManager.Instance.GetCurrentTime() > 0f, 30f));
         Assert.Equal("asian", ThemeManager.Instance.GetThemeName());
-        Assert.Equal(ThemeManager.Instance.GetThemeLayoutName(0), UserPreferences.GetLastLayoutPlayedName());
-        Assert.Equal(l_manager.mahjongGrid.getCountOfTiles(), l_manager.mahjongGrid.commandGetCountOfRestingTiles());
-        Assert.Equal(0, l_manager.GetCurrentScore());
+        Assert.Equal(ThemeManager.Instance.GetThemeLayoutIndex("Bridge"), UserPreferences.GetLastLayoutPlayedIndex());
+        MahjongGrid l_grid = MahjongManager.Instance.mahjongGrid;
+        Assert.Equal(l_grid.getCountOfTiles(), l_grid.commandGetCountOfRestingTiles());
+        Assert.Contains("Score: 0 |", ScreenView.Describe());
     }
 
     [Fact]

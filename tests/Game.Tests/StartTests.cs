@@ -80,6 +80,21 @@ public class StartTests
     }
 
     [Fact]
+    public void FilesAreLoadedThroughTheLocationsOrFail()
+    {
+        TestGame.StartPlayer();
+        string l_loaded = null, l_failed = null;
+        System.Action<WWWIP> l_onLoaded = p_www => l_loaded = p_www.identifier + " " + p_www.www.text;
+        System.Action<WWWIP> l_onFailed = p_www => l_failed = p_www.identifier;
+        MessageDispatcher.Instance.postMessage(MessageDownloadFile.Create(new WWWIP(WWWIP.Type.TypeThemeDescriptionFile, "theme_easter_description.json", "easter"), l_onLoaded, l_onFailed));
+        MessageDispatcher.Instance.postMessage(MessageDownloadFile.Create(new WWWIP(WWWIP.Type.TypeAssetFile, "layout_Missing.txt", "LAYOUT_0"), l_onLoaded, l_onFailed));
+        Assert.True(TestGame.RunUntil(() => l_loaded != null && l_failed != null));
+        Assert.StartsWith("easter ", l_loaded);
+        Assert.Contains("\"Easter\"", l_loaded);
+        Assert.Equal("LAYOUT_0", l_failed);
+    }
+
+    [Fact]
     public void SceneZeroRunsItsFirstFrames()
     {
         TestGame.NewRun();
