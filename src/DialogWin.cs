@@ -305,6 +305,7 @@ public class DialogWin : MonoBehaviour
     
     
   public void OnButtonFacebook() {
+    facebookObject.GetComponent<FacebookIntegration>().Feed(workingTheme, workingLayoutName, _facebookScore, _facebookScoreRank, _facebookTime, _facebookTimeRank);
     _mainToolBar.ShowFacebook();
   }
   
