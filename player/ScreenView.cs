@@ -161,10 +161,14 @@ public static class ScreenView
     }
 
     /// <summary>
-    /// The send command that a click on the object stands for, or null.
+    /// The send command that a click on the object stands for, or null (also when its collider is off, as on a locked medal).
     /// </summary>
     private static string Command(GameObject p_object)
     {
+        if (p_object.GetComponent<Collider>() != null && !p_object.GetComponent<Collider>().enabled)
+        {
+            return null;
+        }
         ButtonCommand l_command = p_object.GetComponent<ButtonCommand>();
         if (l_command != null && l_command.eventReceiver != null)
         {
