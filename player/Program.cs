@@ -2,7 +2,9 @@
 // engine stand-in, starts scene 0, runs the frame loop at a fixed step and reads typed commands
 // from standard input, one a line (see README).
 using System;
+using System.Diagnostics;
 using System.Globalization;
+using System.IO;
 using UnityEngine;
 
 public static class Program
@@ -11,6 +13,7 @@ public static class Program
 
     public static int Main(string[] p_args)
     {
+        Process l_server = StartServer();
         Start();
         string l_line;
         while (!Host.QuitRequested && (l_line = Console.ReadLine()) != null)
@@ -28,7 +31,36 @@ public static class Program
         {
             Application.Quit();
         }
+        if (l_server != null)
+        {
+            l_server.Kill();
+        }
         return 0;
+    }
+
+    /// <summary>
+    /// Starts the game's web server stand-in (GameServer.dll, built beside the player) on the port of
+    /// GAME_SERVER_URL when nothing answers there; returns it once it listens, or null.
+    /// </summary>
+    public static Process StartServer()
+    {
+        Uri l_url = new Uri(GlobalUtils.SERVER_PATH_FOR_STATS_PAGES);
+        try
+        {
+            new System.Net.Sockets.TcpClient(l_url.Host, l_url.Port).Dispose();
+            return null;
+        }
+        catch (System.Net.Sockets.SocketException)
+        {
+        }
+        ProcessStartInfo l_info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+        l_info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+        l_info.Environment["GAME_SERVER_PORT"] = l_url.Port.ToString();
+        l_info.RedirectStandardOutput = true;
+        Process l_server = Process.Start(l_info);
+        l_server.StandardOutput.ReadLine(); // its start line: it listens from then on
+        l_server.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+        return l_server;
     }
 
     /// <summary>

@@ -17,7 +17,7 @@ public class AsyncTaskStatsReadListOfStatisticsToUpload : AsyncTaskReadFromFile
 
     public override bool OnLineRead(string p_line)
     {
-        bool lineReadOk = false;
+        bool lineReadOk = p_line == string.Empty; // after the '\n' that ends each line (DialogWin)
         
         if( p_line != null && p_line.Length > 1)
         {
