@@ -101,6 +101,7 @@ public class WebServerStatsCREATE_UPDATE_PLAYER {
 	
 	void OnCreateFailed(MessageWebServer p_msg) {
 		Debug.LogWarning("Failed to establish network connection to create player: "+p_msg.result);
+		onResultAvailable(false, playerID, playerDefinition);
 	}
 	
 	void OnUpdateSucceed(MessageWebServer p_msg) {
@@ -111,6 +112,7 @@ public class WebServerStatsCREATE_UPDATE_PLAYER {
 	
 	void OnUpdateFailed(MessageWebServer p_msg) {
 		Debug.LogWarning("Failed to establish network connection to update player: "+p_msg.result);
+		onResultAvailable(false, playerID, playerDefinition);
 	}
 
 	void OnUpdateDeviceOnlySucceed(MessageWebServer p_msg) {

@@ -111,29 +111,28 @@ public class WebServerTests
 	public void OfflineWinGoesToTheFileAndIsUploadedOnceTheServerAnswers()
 	{
 		NewRunOnFreePort();
+		DialogWin l_dialog = NewDialogWin();
+		StatisticEntry l_won = WonGame(4000);
+		PostFromDialogWin(l_dialog, l_won);
+		string l_file = GlobalUtils.GetStatisticsToSendLatterOnPath();
+		Assert.True(TestGame.RunUntil(() => File.Exists(l_file) && new FileInfo(l_file).Length > 0));
+		Assert.Equal(PLAYER + GlobalUtils.INNER_STRING_SEPARATOR + l_won.ToString(), File.ReadAllText(l_file).Trim());
+		Assert.Equal(GlobalUtils.STRING_NO_DATA_AVAILABLE, l_dialog.rankScore.text);
+
+		// The server answers: the upload that DialogChangeTheme starts creates the player and sends the file.
 		Process l_server = Program.StartServer();
 		try
 		{
-			Post(WonGame(1000), PLAYER);
-			l_server.Kill();
-			l_server.WaitForExit();
-
-			DialogWin l_dialog = NewDialogWin();
-			StatisticEntry l_won = WonGame(4000);
-			PostFromDialogWin(l_dialog, l_won);
-			string l_file = GlobalUtils.GetStatisticsToSendLatterOnPath();
-			Assert.True(TestGame.RunUntil(() => File.Exists(l_file) && new FileInfo(l_file).Length > 0));
-			Assert.Equal(PLAYER + GlobalUtils.INNER_STRING_SEPARATOR + l_won.ToString(), File.ReadAllText(l_file).Trim());
-			Assert.Equal(GlobalUtils.STRING_NO_DATA_AVAILABLE, l_dialog.rankScore.text);
-
-			// The server answers again: the next job that uses the player uploads the file first.
-			l_server = Program.StartServer();
 			WebServerStatsUsingPlayer.State? l_state = null;
+			new WebServerStatsUPLOAD_UNPOSTED_STATISTICS(p_state => l_state = p_state);
+			Assert.True(TestGame.RunUntil(() => l_state != null));
+			Assert.Equal(WebServerStatsUsingPlayer.State.OK_FROM_SERVER, l_state);
+			Assert.False(File.Exists(l_file));
+			l_state = null;
 			WebServerStatsTYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT l_best = new WebServerStatsTYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT(
 				l_won.GetDifficulty(), l_won.GetThemeName(), l_won.GetLayoutName(), PLAYER, p_state => l_state = p_state);
 			l_best.DoUpdate();
 			Assert.True(TestGame.RunUntil(() => l_state == WebServerStatsUsingPlayer.State.OK_FROM_SERVER));
-			Assert.False(File.Exists(l_file));
 			Assert.Equal(4000, l_best.readTask.bestScore);
 		}
 		finally
