@@ -40,11 +40,15 @@ public static class Program
 
     /// <summary>
     /// Starts the game's web server stand-in (GameServer.dll, built beside the player) on the port of
-    /// GAME_SERVER_URL when nothing answers there; returns it once it listens, or null.
+    /// GAME_SERVER_URL when that is this machine and nothing answers there; returns it once it listens, or null.
     /// </summary>
     public static Process StartServer()
     {
         Uri l_url = new Uri(GlobalUtils.SERVER_PATH_FOR_STATS_PAGES);
+        if (!l_url.IsLoopback)
+        {
+            return null;
+        }
         try
         {
             new System.Net.Sockets.TcpClient(l_url.Host, l_url.Port).Dispose();
