@@ -8,7 +8,7 @@ public static class Scenes
 {
     // Where the game camera stands so that the board, centred on the world's origin, is in the middle of the
     // screen through MahjongCameraProjection's projection.
-    public static readonly Vector3 GAME_CAMERA_POSITION = new Vector3(-634f, 483f, -1000f);
+    public static readonly Vector3 GAME_CAMERA_POSITION = new Vector3(-407f, 313f, -1000f);
 
     private static Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
     private static List<GameObject> toActivate = new List<GameObject>();
@@ -70,13 +70,14 @@ public static class Scenes
         GameObject l_music = Make("MusicAudio");
         Add<AudioSource>(l_music);
 
+        // The controller's Awake comes before the dialogs' so that it sees the first theme loaded first.
+        MahjongManager l_manager = Add<MahjongManager>(Make("Mahjong"));
         GameObject l_toolbar = UiScene.Build(l_camera, l_fxSources, l_music);
 
         GameObject l_particles = Make("Particles", null, false);
         Add<MeshFilter>(l_particles);
         Add<MeshRenderer>(l_particles);
         Add<ParticlesMeshDragon>(l_particles);
-        MahjongManager l_manager = Add<MahjongManager>(Make("Mahjong"));
         l_manager.gameCamera = l_camera;
         l_manager.mainToolBar = l_toolbar;
         l_manager.particles = l_particles;
