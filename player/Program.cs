@@ -91,7 +91,7 @@ public static class Program
         switch (l_words[0])
         {
             case "wait":
-                Host.Run(Number(l_words[1]), STEP);
+                Wait(Number(l_words[1]));
                 break;
             case "click":
                 Input.SetMousePosition(new Vector3(Number(l_words[1]), Number(l_words[2].Split(' ')[0]), 0f));
@@ -179,6 +179,23 @@ public static class Program
             throw new ArgumentException("no object named " + p_name);
         }
         return l_object;
+    }
+
+    /// <summary>
+    /// Frames at the fixed step, paced by the clock as the player runs them (web answers come in real time).
+    /// </summary>
+    private static void Wait(float p_seconds)
+    {
+        Stopwatch l_clock = Stopwatch.StartNew();
+        for (float l_time = STEP; l_time <= p_seconds + STEP / 2f; l_time += STEP)
+        {
+            Host.Frame(STEP);
+            int l_ahead = (int)(l_time * 1000f - l_clock.ElapsedMilliseconds);
+            if (l_ahead > 0)
+            {
+                System.Threading.Thread.Sleep(l_ahead);
+            }
+        }
     }
 
     private static float Number(string p_text)
