@@ -82,4 +82,29 @@ public class ControllerTests
         Host.Run(1f);
         Assert.True(l_manager.GetCurrentTime() > l_time + 0.9f);
     }
+
+    [Fact]
+    public void StuckBoardIsShuffledAndOneThatCantBeIsLost()
+    {
+        TestGame.StartPlayer();
+        // With this seed, the pair 3 and 5 leaves two free tiles that don't match.
+        MahjongGrid l_grid = TestGame.Deal("c6i0,0,0i0,0,1i2,0,0i4,0,0i4,0,1i6,0,0", 53);
+        TestGame.Recorder l_recorder = new TestGame.Recorder(typeof(MessageMahjongGameIsBeingShuffled), typeof(MessageMahjongGameIsLost));
+        TestGame.ClickTile(3);
+        TestGame.ClickTile(5);
+        Assert.Equal(new[] { typeof(MessageMahjongGameIsBeingShuffled) }, l_recorder.posted);
+        Assert.Contains("shuffled", ScreenView.Describe());
+
+        // A stack of three and a single tile: once the top and the single go, one free tile is left.
+        l_grid = TestGame.Deal("c4i0,0,0i0,0,1i0,0,2i10,0,0", 1);
+        for (int l_tile = 0; l_tile < 4; ++l_tile)
+        {
+            if (l_grid.isTileAssociable(l_tile))
+            {
+                TestGame.ClickTile(l_tile);
+            }
+        }
+        Assert.Equal(typeof(MessageMahjongGameIsLost), l_recorder.posted[1]);
+        Assert.Contains("== WinDialog", ScreenView.Describe());
+    }
 }
