@@ -2,7 +2,9 @@
 // engine stand-in, starts scene 0, runs the frame loop at a fixed step and reads typed commands
 // from standard input, one a line (see README).
 using System;
+using System.Diagnostics;
 using System.Globalization;
+using System.IO;
 using UnityEngine;
 
 public static class Program
@@ -11,6 +13,7 @@ public static class Program
 
     public static int Main(string[] p_args)
     {
+        Process l_server = StartServer();
         Start();
         string l_line;
         while (!Host.QuitRequested && (l_line = Console.ReadLine()) != null)
@@ -28,7 +31,40 @@ public static class Program
         {
             Application.Quit();
         }
+        if (l_server != null)
+        {
+            l_server.Kill();
+        }
         return 0;
+    }
+
+    /// <summary>
+    /// Starts the game's web server stand-in (GameServer.dll, built beside the player) on the port of
+    /// GAME_SERVER_URL when that is this machine and nothing answers there; returns it once it listens, or null.
+    /// </summary>
+    public static Process StartServer()
+    {
+        Uri l_url = new Uri(GlobalUtils.SERVER_PATH_FOR_STATS_PAGES);
+        if (!l_url.IsLoopback)
+        {
+            return null;
+        }
+        try
+        {
+            new System.Net.Sockets.TcpClient(l_url.Host, l_url.Port).Dispose();
+            return null;
+        }
+        catch (System.Net.Sockets.SocketException)
+        {
+        }
+        ProcessStartInfo l_info = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+        l_info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+        l_info.Environment["GAME_SERVER_PORT"] = l_url.Port.ToString();
+        l_info.RedirectStandardOutput = true;
+        Process l_server = Process.Start(l_info);
+        l_server.StandardOutput.ReadLine(); // its start line: it listens from then on
+        l_server.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+        return l_server;
     }
 
     /// <summary>
@@ -55,7 +91,7 @@ public static class Program
         switch (l_words[0])
         {
             case "wait":
-                Host.Run(Number(l_words[1]), STEP);
+                Wait(Number(l_words[1]));
                 break;
             case "click":
                 Input.SetMousePosition(new Vector3(Number(l_words[1]), Number(l_words[2].Split(' ')[0]), 0f));
@@ -143,6 +179,23 @@ public static class Program
             throw new ArgumentException("no object named " + p_name);
         }
         return l_object;
+    }
+
+    /// <summary>
+    /// Frames at the fixed step, paced by the clock as the player runs them (web answers come in real time).
+    /// </summary>
+    private static void Wait(float p_seconds)
+    {
+        Stopwatch l_clock = Stopwatch.StartNew();
+        for (float l_time = STEP; l_time <= p_seconds + STEP / 2f; l_time += STEP)
+        {
+            Host.Frame(STEP);
+            int l_ahead = (int)(l_time * 1000f - l_clock.ElapsedMilliseconds);
+            if (l_ahead > 0)
+            {
+                System.Threading.Thread.Sleep(l_ahead);
+            }
+        }
     }
 
     private static float Number(string p_text)
