@@ -44,6 +44,9 @@ public static class UiScene
         UnibillScript l_unibillScript = Scenes.Add<UnibillScript>(l_unibill);
         AdMobPluginDemoScript l_adMob = Scenes.Add<AdMobPluginDemoScript>(Scenes.Make("AdMob"));
 
+        // The farewell panel: nothing in the game opens it.
+        Scenes.Add<DialogByeBye>(Panel("ByeByeDialog", false)).mainToolBar = l_toolbar;
+
         GameObject l_scoreAndTimeObject = Panel("ScoreAndTime");
         ScoreAndTime l_scoreAndTime = Scenes.Add<ScoreAndTime>(l_scoreAndTimeObject);
         l_scoreAndTime.scoreLabel = Label("Score", l_scoreAndTimeObject, null);
