@@ -35,6 +35,7 @@ public class DialogInformations : MonoBehaviour
     public void OnEnable()
     {
         closeButton.SetActive(true);
+        restoreButton.SetActive(unibillScript.gameObject.activeInHierarchy);
     }
 
     public void OnRestoreItem()

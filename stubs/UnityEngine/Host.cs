@@ -299,6 +299,8 @@ namespace UnityEngine
         {
             get
             {
+                RuntimePlatform l_built;
+                if (Enum.TryParse(Environment.GetEnvironmentVariable("UNITY_PLATFORM"), out l_built)) return l_built;
                 if (OperatingSystem.IsWindows()) return RuntimePlatform.WindowsPlayer;
                 return OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
             }

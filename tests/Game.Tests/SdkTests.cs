@@ -8,23 +8,11 @@ public class SdkTests
 	[Fact]
 	public void RestoreInInformationsAnswersRestoreFailed()
 	{
-		TestGame.NewRun();
-		DialogInformations l_dialog = null;
-		Host.RegisterScene(0, () =>
-		{
-			l_dialog = new GameObject("informations").AddComponent<DialogInformations>();
-			l_dialog.version = new GameObject("version").AddComponent<UILabel>();
-			l_dialog.closeButton = new GameObject("close");
-			l_dialog.restoreButton = new GameObject("restore");
-			new GameObject("label").AddComponent<UILabel>().transform.parent = l_dialog.restoreButton.transform;
-			l_dialog.unibillScript = new GameObject("unibill").AddComponent<UnibillScript>();
-		});
-		Host.LoadLevel(0);
-		Host.Frame(1f / 30f);
-		// Awake hides the restore button; a platform that offers restoring shows it.
-		l_dialog.restoreButton.SetActive(true);
-		l_dialog.OnRestoreItem();
-		Assert.Equal("Restore failed", l_dialog.restoreButton.GetComponentInChildren<UILabel>().text);
+		TestGame.StartPlayer();
+		Program.Execute("send MainToolbar ShowCreditsDialog");
+		Assert.True(TestGame.RunUntil(() => ScreenView.Describe().Contains("CreditsDialog OnRestoreItem")));
+		Program.Execute("send CreditsDialog OnRestoreItem");
+		Assert.Contains("Restore failed", ScreenView.Describe());
 	}
 
 	[Fact]
