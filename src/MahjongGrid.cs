@@ -232,8 +232,8 @@ public class MahjongGrid : IMemento
 
     /// <summary>
     /// A click on a tile at p_time: refused when it is not free; with no tile waiting, it becomes the selected one
-    /// (again SELECTED when it already is); else the pair is associated when it matches, or refused and the first tile
-    /// stays selected. resultLastAssociationTile1/2 hold the pair tried (selected tile first).
+    /// (again SELECTED when it already is); else the selection ends, and the pair is associated when it matches, or
+    /// refused. resultLastAssociationTile1/2 hold the pair tried (selected tile first).
     /// </summary>
     public SelectResult commandSelectTile(int p_tile, float p_time)
     {
@@ -254,10 +254,10 @@ public class MahjongGrid : IMemento
                 resultLastAssociationTile1 = selectedTile;
                 resultLastAssociationTile2 = p_tile;
                 returnValue = SelectResult.SELECT_RESULT_INVALID_ASSOCIATION;
-                if (isMatching(selectedTile, p_tile))
+                clearSelection();
+                if (isMatching(resultLastAssociationTile1, p_tile))
                 {
                     undoStates.Push(createMementoFromCurrentState());
-                    clearSelection();
                     tiles[resultLastAssociationTile1].isTileAssociated = true;
                     tiles[resultLastAssociationTile2].isTileAssociated = true;
                     tiles[resultLastAssociationTile1].tileAssociatedTime = p_time;

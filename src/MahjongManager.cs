@@ -212,7 +212,6 @@ public class MahjongManager : MonoBehaviour, IMessageObserver
 		_lastAssociationTime = -COMBO_DELAY;
 		_scoresOfAssociations.Clear();
 		_isGameOver = false;
-		_isPaused = false;
 		_isInputEnabled = false;
 
 		MessageDispatcher l_dispatcher = MessageDispatcher.Instance;

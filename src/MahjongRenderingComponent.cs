@@ -5,7 +5,7 @@
  * vertices and gets degenerate triangles. The arrays are written to the mesh on updateMesh.
  * A board showing an event (eventConcerned) runs the event's on callback with the seconds since
  * timeOfCreation, then its off callback with a coefficient that goes from 1 down to 0 in a
- * second, and then hides itself. A selection stays on until its renderer ends it; an association
+ * second, and then hides itself. A selection stays on while its tile is selected in the grid; an association
  * ends with its on phase, since its off callback reverses it, which only an undo does.
  */
 using UnityEngine;
@@ -157,8 +157,8 @@ public class MahjongRenderingComponent {
 		}
 		int l_index = getIndexOfEvent( );
 		float l_coef = ( l_now - timeOfCreation ) / EVENT_DURATION;
-		// A timed event is on for a coefficient under 1; a selection (2 and 3) is on until its renderer ends it
-		if ( isOff == false && ( l_coef < 1 || l_index == 2 || l_index == 3 ) ) {
+		// A timed event is on for a coefficient under 1; a selection (2 and 3) while its tile is the grid's selected one
+		if ( isOff == false && ( ( l_index == 2 || l_index == 3 ) ? p_mahjongGrid.getSelectedTile( ) == tile1 : l_coef < 1 ) ) {
 			runUpdate( onUpdates[l_index], l_coef, p_mahjongGrid );
 			return;
 		}

@@ -83,7 +83,7 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongEventNewAssociation));	
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongEventNewUndo));
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongEventNewTilePartiallySelected));
-		MessageDispatcher.Instance.attachObserver(this, typeof(MessageShowSpecifiedGameAdvice));
+		MessageDispatcher.Instance.attachObserver(this, typeof(MessageUpdateObjectsUsingTheme));
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongGameTilesInsertedIntoComboList));
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongGameHighlightBorderTiles));
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongGameIsBeingShuffled));

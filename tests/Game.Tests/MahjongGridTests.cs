@@ -92,14 +92,14 @@ public class MahjongGridTests
     }
 
     [Fact]
-    public void DifferentFacesAreRefusedAndTheFirstTileStaysSelected()
+    public void DifferentFacesAreRefusedAndTheSelectionEnds()
     {
         MahjongGrid l_grid = Spread(5);
         int l_tile1 = Find(l_grid, 1, 1), l_tile2 = Find(l_grid, 1, 2);
         Assert.Equal(MahjongGrid.SelectResult.SELECT_RESULT_INVALID_ASSOCIATION, Pair(l_grid, l_tile1, l_tile2));
         Assert.False(l_grid.isTileAssociated(l_tile2));
-        Assert.Equal(l_tile1, l_grid.getSelectedTile());
-        Assert.Equal(MahjongGrid.SelectResult.SELECT_RESULT_ASSOCIATION, l_grid.commandSelectTile(Find(l_grid, 1, 1, l_tile1), 3f));
+        Assert.Equal(-1, l_grid.getSelectedTile());
+        Assert.Equal(MahjongGrid.SelectResult.SELECT_RESULT_ASSOCIATION, Pair(l_grid, l_tile2, Find(l_grid, 1, 2, l_tile2)));
     }
 
     [Fact]

@@ -1,4 +1,7 @@
-// Issue 5 of 8: the renderers' meshes built through MahjongRenderingComponent, driven by the controller's messages.
+// Issue 5 of 8: the renderers' meshes built through MahjongRenderingComponent, driven by the controller's messages;
+// issue 13: a selection's boards end with it.
+using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -49,7 +52,7 @@ public class RenderingTests
     {
         TestGame.StartPlayer();
         TestGame.Deal(ROW, 5);
-        ((MainToolbarController)Object.FindObjectsOfType(typeof(MainToolbarController))[0]).OnButtonAdvice();
+        ((MainToolbarController)UnityEngine.Object.FindObjectsOfType(typeof(MainToolbarController))[0]).OnButtonAdvice();
         TilesBehaviour l_tiles = Scenes.Find<TilesBehaviour>("Tiles");
         MahjongRenderingComponent l_advice = Field<MahjongRenderingComponent[]>(l_tiles, "dynamicBoardsOpaques").Single(p_board => p_board.gameObject.activeSelf);
         Mesh l_static = Field<MahjongRenderingComponent>(l_tiles, "staticBoard").gameObject.GetComponent<MeshFilter>().mesh;
@@ -59,5 +62,45 @@ public class RenderingTests
         Host.Run(2f);
         Assert.False(l_advice.gameObject.activeSelf);
         Assert.False(IsDegenerate(l_static, 0));
+    }
+
+    [Fact]
+    public void ARefusedPairEndsTheSelectionAndItsBoardsAndTheAdvicePairIsTaken()
+    {
+        TestGame.StartPlayer();
+        MahjongGrid l_grid = TestGame.Deal("c4i0,0,0i4,0,0i8,0,0i12,0,0", 7);
+        TestGame.ClickTile(0);
+        TestGame.ClickTile(l_grid.isMatching(0, 1) ? 2 : 1);
+        Assert.Equal(-1, l_grid.getSelectedTile());
+        Host.Run(1.5f);
+        TilesBehaviour l_tiles = Scenes.Find<TilesBehaviour>("Tiles");
+        Assert.DoesNotContain(Field<MahjongRenderingComponent[]>(l_tiles, "dynamicBoardsOpaques"), p_board => p_board.gameObject.activeSelf);
+        Assert.DoesNotContain(Field<MahjongRenderingComponent[]>(Scenes.Find<TargetsBehaviour>("Targets"), "dynamicBoards"), p_board => p_board.gameObject.activeSelf);
+        Assert.False(IsDegenerate(Field<MahjongRenderingComponent>(l_tiles, "staticBoard").gameObject.GetComponent<MeshFilter>().mesh, 0));
+
+        ((MainToolbarController)UnityEngine.Object.FindObjectsOfType(typeof(MainToolbarController))[0]).OnButtonAdvice();
+        TestGame.ClickTile(l_grid.resultLastAdviceTile1);
+        TestGame.ClickTile(l_grid.resultLastAdviceTile2);
+        Assert.Equal(2, l_grid.commandGetCountOfRestingTiles());
+    }
+
+    [Fact]
+    public void ASelectionLeftOnALargerLayoutEndsWithoutErrorsOnTheNextDeal()
+    {
+        MahjongGrid l_grid = TestGame.StartPlayer().mahjongGrid;
+        TestGame.ClickTile(Enumerable.Range(4, l_grid.getCountOfTiles() - 4).First(l_grid.isTileAssociable));
+        TextWriter l_console = Console.Error;
+        StringWriter l_errors = new StringWriter();
+        Console.SetError(l_errors);
+        try
+        {
+            TestGame.Deal(ROW, 5);
+            Host.Run(2f);
+        }
+        finally
+        {
+            Console.SetError(l_console);
+        }
+        Assert.Equal("", l_errors.ToString());
     }
 }
