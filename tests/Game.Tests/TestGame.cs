@@ -52,12 +52,12 @@ public static class TestGame
     }
 
     /// <summary>
-    /// Deals the layout description with the seed through the controller's messages; returns once the tiles have
-    /// arrived and the clock runs.
+    /// Deals the layout description with the seed through the controller's messages, as the theme's first layout
+    /// under the name given; returns once the tiles have arrived and the clock runs.
     /// </summary>
-    public static MahjongGrid Deal(string p_layout, int p_seed)
+    public static MahjongGrid Deal(string p_layout, int p_seed, string p_name = "Test")
     {
-        MessageDispatcher.Instance.postMessage(MessageLoadNewGameLayout.Create(0, "Test", p_layout));
+        MessageDispatcher.Instance.postMessage(MessageLoadNewGameLayout.Create(0, p_name, p_layout));
         MessageDispatcher.Instance.postMessage(MessageCreateNewGameFromCurrentLayout.Create(p_seed));
         Xunit.Assert.True(RunUntil(() => MahjongManager.Instance.GetCurrentTime() > 0f));
         return MahjongManager.Instance.mahjongGrid;
