@@ -121,7 +121,8 @@ public class JobsTests
     [Fact]
     public void WinGivesTheLayoutsBestScoreAndTimeAndTheTotalPlayingTime()
     {
-        WebServerTests.StartPlayerOnFreePort(); // no server: the player's own statistics alone
+        // No server answers: the win dialog's "Your best" comes from the player's statistics evaluation alone.
+        WebServerTests.StartPlayerOnFreePort();
         TestGame.Deal(ROW, 1, ThemeManager.Instance.GetThemeLayoutName(0));
         Host.Run(121f);
         WebServerTests.WinTheRow();
