@@ -510,6 +510,7 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
         {
             if (p_ps != null)
             {
+                _statisticsEvaluator.Initialize(p_ps);
                 if (gameObject.activeInHierarchy)
                 {
                     StopCoroutine("UpdateMedals");

@@ -1,0 +1,29 @@
+// Issue 14: the player's statistics (PlayerStatisticsEvaluator), the layout dialog's first opening and the bottom
+// line, through the player's scenes.
+using System.IO;
+using Xunit;
+
+public class StatisticsTests
+{
+	// Four tiles in a row: the two ends are free, then the middle ones.
+	private const string ROW = "c4i0,0,0i2,0,0i4,0,0i6,0,0";
+
+	[Fact]
+	public void AnEarlierRunsBestIsOnTheScoreLineOfANewSession()
+	{
+		TestGame.StartPlayer();
+		TestGame.Deal(ROW, 1);
+		TestGame.ClickTile(0);
+		TestGame.ClickTile(3);
+		TestGame.ClickTile(1);
+		TestGame.ClickTile(2);
+		string l_file = GlobalUtils.GetPlayerStatisticsPath(UserPreferences.GetCurrentPlayerID());
+		Assert.True(TestGame.RunUntil(() => File.Exists(l_file) && new FileInfo(l_file).Length > 0));
+
+		TestGame.Restart();
+		Program.Start();
+		Assert.True(TestGame.RunUntil(() => Scenes.Find("Mahjong") != null && MahjongManager.Instance.GetCurrentTime() > 0f, 30f));
+		TestGame.Deal(ROW, 1);
+		Assert.Matches(@"score: Score: 0/\(\d", ScreenView.Describe());
+	}
+}
