@@ -368,7 +368,7 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
     {
 
 
-        _invalidateStats = false;
+        _invalidateStats = !gameObject.activeInHierarchy;
 
         if (!UpdateRequests())
 		{

@@ -1,6 +1,8 @@
 // Issue 14: the player's statistics (PlayerStatisticsEvaluator), the layout dialog's first opening and the bottom
 // line, through the player's scenes.
+using System.Diagnostics;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class StatisticsTests
@@ -25,5 +27,30 @@ public class StatisticsTests
 		Assert.True(TestGame.RunUntil(() => Scenes.Find("Mahjong") != null && MahjongManager.Instance.GetCurrentTime() > 0f, 30f));
 		TestGame.Deal(ROW, 1);
 		Assert.Matches(@"score: Score: 0/\(\d", ScreenView.Describe());
+	}
+
+	[Fact]
+	public void TheLayoutDialogsFirstOpeningShowsTheWorldRanks()
+	{
+		WebServerTests.StartPlayerOnFreePort();
+		Process l_server = Program.StartServer();
+		try
+		{
+			WebServerStatsUsingPlayer.State? l_state = null;
+			new WebServerStatsADD_A_GAME_STATISTICS(StatisticEntry.CreateRandom(UserPreferences.GetCurrentTheme(), ThemeManager.Instance.GetThemeLayoutName(0)),
+				UserPreferences.GetCurrentPlayerID(), p_state => l_state = p_state).DoUpdate();
+			Assert.True(TestGame.RunUntil(() => l_state != null));
+
+			Application.Quit();
+			TestGame.Restart();
+			Program.Start();
+			Assert.True(TestGame.RunUntil(() => Scenes.Find("Mahjong") != null && MahjongManager.Instance.GetCurrentTime() > 0f, 30f));
+			Program.Execute("send MainToolbar OpenChangeLayoutDialog");
+			Assert.True(TestGame.RunUntil(() => ScreenView.Describe().Contains("LayoutRank1: World rank: 1 |")));
+		}
+		finally
+		{
+			l_server.Kill();
+		}
 	}
 }

@@ -15,7 +15,7 @@ public class WebServerTests
 	private const string ROW = "c4i0,0,0i2,0,0i4,0,0i6,0,0";
 
 	// The player's start with the setting pointed at a free loopback port, where nothing answers yet.
-	static void StartPlayerOnFreePort()
+	internal static void StartPlayerOnFreePort()
 	{
 		TcpListener l_listener = new TcpListener(IPAddress.Loopback, 0);
 		l_listener.Start();
