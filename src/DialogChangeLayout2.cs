@@ -655,6 +655,8 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
             foreach (KeyValuePair<int, LayoutData> l_data in layoutData) {
 	            l_data.Value.title.text = l_titleStr;
 	            l_data.Value.performanceValue.text = l_performanceValueStr;
+	            l_data.Value.lastPlayerScore = l_data.Value.lastPlayerTime = l_data.Value.lastWorldwideScore = l_data.Value.lastWorldwideTime = -1;
+	            l_data.Value.lastPlayerRankScore = l_data.Value.lastPlayerRankTime = -1;
 
 				TweenSliderValue.Begin(l_data.Value.slider, 0.5f, 0.0f);
 			}
