@@ -246,6 +246,7 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
         // Try to upload some statistics which are not on server
         if (statisticsToUpload == null)
         {
+            _invalidateStats |= FilesUtils.IsFileExists(GlobalUtils.GetStatisticsToSendLatterOnPath());
             statisticsToUpload = new WebServerStatsUPLOAD_UNPOSTED_STATISTICS(OnStatisticsUnpostedSent);
         }
         else
