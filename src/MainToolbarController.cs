@@ -487,6 +487,7 @@ public class MainToolbarController : MonoBehaviour, IMessageObserver {
 			// Take the last.
 			int lastIndex = infos.Count-1;
 			 
+			bottomInformationLine.SetActive(true);
 			UILocalize localize = bottomInformationLine.GetComponentInChildren<UILocalize>();
 			if(infos[lastIndex].isAlreadyLocalized) {
 				if(localize != null) {
@@ -499,8 +500,6 @@ public class MainToolbarController : MonoBehaviour, IMessageObserver {
 					localize.Localize();
 				}
 			}
-			
-			bottomInformationLine.SetActive(true);
 			
 			// Set it visible, if not already the case
 			PanelTweenAlpha(new Pair<GameObject, GameObject>(bottomInformationLine, null), 1f);

@@ -15,10 +15,7 @@ public class StatisticsTests
 	{
 		TestGame.StartPlayer();
 		TestGame.Deal(ROW, 1);
-		TestGame.ClickTile(0);
-		TestGame.ClickTile(3);
-		TestGame.ClickTile(1);
-		TestGame.ClickTile(2);
+		WebServerTests.WinTheRow();
 		string l_file = GlobalUtils.GetPlayerStatisticsPath(UserPreferences.GetCurrentPlayerID());
 		Assert.True(TestGame.RunUntil(() => File.Exists(l_file) && new FileInfo(l_file).Length > 0));
 
@@ -47,6 +44,24 @@ public class StatisticsTests
 			Assert.True(TestGame.RunUntil(() => Scenes.Find("Mahjong") != null && MahjongManager.Instance.GetCurrentTime() > 0f, 30f));
 			Program.Execute("send MainToolbar OpenChangeLayoutDialog");
 			Assert.True(TestGame.RunUntil(() => ScreenView.Describe().Contains("LayoutRank1: World rank: 1 |")));
+		}
+		finally
+		{
+			l_server.Kill();
+		}
+	}
+
+	[Fact]
+	public void TheHiddenBottomLineTellsOfTheOfflineStatisticsBeingSent()
+	{
+		WebServerTests.StartPlayerOnFreePort();
+		WebServerTests.WinTheRow();
+		Assert.True(TestGame.RunUntil(() => File.Exists(GlobalUtils.GetStatisticsToSendLatterOnPath()) && !Scenes.Find("BottomLine").activeSelf, 20f));
+		Process l_server = Program.StartServer();
+		try
+		{
+			Program.Execute("send WinDialog OnButtonChangeTheme");
+			Assert.True(TestGame.RunUntil(() => ScreenView.Describe().Contains("bottom line: Sending the scores kept offline: 1 of 1...")));
 		}
 		finally
 		{

@@ -28,7 +28,7 @@ public class WebServerTests
 		TestGame.Deal(ROW, 1);
 	}
 
-	static void WinTheRow()
+	internal static void WinTheRow()
 	{
 		TestGame.ClickTile(0);
 		TestGame.ClickTile(3);
