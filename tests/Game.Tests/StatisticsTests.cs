@@ -33,9 +33,10 @@ public class StatisticsTests
 		Process l_server = Program.StartServer();
 		try
 		{
+			StatisticEntry l_won = StatisticEntry.CreateRandom(UserPreferences.GetCurrentTheme(), ThemeManager.Instance.GetThemeLayoutName(0));
+			l_won.SetDifficulty(UserPreferences.GetCurrentDifficulty());
 			WebServerStatsUsingPlayer.State? l_state = null;
-			new WebServerStatsADD_A_GAME_STATISTICS(StatisticEntry.CreateRandom(UserPreferences.GetCurrentTheme(), ThemeManager.Instance.GetThemeLayoutName(0)),
-				UserPreferences.GetCurrentPlayerID(), p_state => l_state = p_state).DoUpdate();
+			new WebServerStatsADD_A_GAME_STATISTICS(l_won, UserPreferences.GetCurrentPlayerID(), p_state => l_state = p_state).DoUpdate();
 			Assert.True(TestGame.RunUntil(() => l_state != null));
 
 			Application.Quit();
