@@ -52,18 +52,17 @@ public class DialogWin : MonoBehaviour
     {
       layoutDataManager.ResetFields();
     }
+    if (Application.platform == RuntimePlatform.OSXPlayer) {
+      rateApplicationURL = GlobalUtils.MAC_APP_STORE_URL;
+    } else if (Application.platform == RuntimePlatform.Android) {
+      rateApplicationURL = GlobalUtils.GOOGLE_PLAY_URL;
+    }
   }
 
 
   void Start() {
     Texture l_textureHearts = Resources.Load("common/textures/heart", typeof(Texture)) as Texture;
     hearts.GetComponent<UITexture>().mainTexture = l_textureHearts;
-
-    if (Application.platform == RuntimePlatform.OSXPlayer) {
-      rateApplicationURL = GlobalUtils.MAC_APP_STORE_URL;
-    } else if (Application.platform == RuntimePlatform.Android) {
-      rateApplicationURL = GlobalUtils.GOOGLE_PLAY_URL;
-    }
   }
 
 
