@@ -24,6 +24,7 @@ public class HermiteCurve {
 	}
 	
 	public float getCurveLength() {
+		initialize();
 		return mCurveLength;
 	}
 	
