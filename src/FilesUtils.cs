@@ -75,7 +75,7 @@ public class FilesUtils
     {
         int fileNameStartIdx = Math.Max(p_path.LastIndexOf("/") + 1, p_path.LastIndexOf("\\") + 1);
         int fileNameEndIdx = p_path.LastIndexOf(".");
-		if(fileNameEndIdx < 0)
+		if(fileNameEndIdx < fileNameStartIdx)
 		{
 			fileNameEndIdx = p_path.Length;
 		}
@@ -131,9 +131,8 @@ public class FilesUtils
             if (fileNameStartIdx > 0)
             {
                 p_path = p_path.Substring(0, fileNameStartIdx);
+                Directory.CreateDirectory(p_path);
             }
-
-            Directory.CreateDirectory(p_path);
         }
     }
     
