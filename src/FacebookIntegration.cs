@@ -180,11 +180,13 @@ public class FacebookIntegration : MonoBehaviour
 		if (p_result.Error != null)
 		{
 			this.lastResponse = "Error Response:\n" + p_result.Error;
+			this.actionsToDo.Clear();
 			ShowError(p_result.Error);
 		}
 		else if (!FB.IsLoggedIn)
 		{
 			this.lastResponse = "Login cancelled by Player";
+			this.actionsToDo.Clear();
 		}
 		else
 		{
@@ -288,6 +290,7 @@ public class FacebookIntegration : MonoBehaviour
 		if (!string.IsNullOrEmpty(p_result.Error))
 		{
 			this.lastResponse = "Error Response:\n" + p_result.Error;
+			ShowError(p_result.Error);
         }
         else
 		{
