@@ -60,8 +60,9 @@ public class MessageBoxController : MonoBehaviour {
 		_mainToolBar.CloseTopDialog(true);
 		UICamera.selectedObject = null;
         if(callback != null) {
-            callback(true);
+            Action<bool> l_callback = callback;
             callback = null;
+            l_callback(true);
         }
     }
  
@@ -69,8 +70,9 @@ public class MessageBoxController : MonoBehaviour {
 		_mainToolBar.CloseTopDialog(true);
 		UICamera.selectedObject = null;
         if(callback != null) {
-            callback(false);
+            Action<bool> l_callback = callback;
             callback = null;
+            l_callback(false);
         }
     }
  
