@@ -90,7 +90,14 @@ public class ThemeStructure : JSONBuilder
 						getChildString(infoObj, "desc", out desc);
 						if(lang != null)
 						{
-							infos.Add(lang, new KeyValuePair<String, String>(name, desc));
+							if(infos.ContainsKey(lang))
+							{
+								logParseError("Duplicated infos lang: " + lang);
+							}
+							else
+							{
+								infos.Add(lang, new KeyValuePair<String, String>(name, desc));
+							}
 						}
 					}
 				}

@@ -265,7 +265,8 @@ public class ThemeStructureCache
 	void OnThemeFilesLoadingEntirelyFinished(WWWIP p_wwwip)
 	{
 		int totalOfObjects = GetCountOfFiles();
-		bool allIsGood = p_wwwip != null && countOfFilesDownloaded != 0 && countOfFilesDownloaded == totalOfObjects;
+		bool allIsGood = p_wwwip != null && countOfFilesDownloaded != 0 && countOfFilesDownloaded == totalOfObjects
+			&& totalOfObjects == themeStructure.GetFilesDictionary().Count;
 		
 		// Release asset bundles
 		MessageDispatcher.Instance.postMessage(MessageUnloadAssetBundles.Create());
