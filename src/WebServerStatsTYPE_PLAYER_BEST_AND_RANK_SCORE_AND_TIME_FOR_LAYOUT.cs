@@ -93,7 +93,6 @@ public class WebServerStatsTYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT :
 		MessageWebServer_TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT messageReceived = p_msg as MessageWebServer_TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT;
 		readTask = new AsyncTaskStatsReadFromCache_TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT(string.Empty, null);		
 		readTask.OnLineRead(messageReceived.result);
-		OnDataReadyInAsyncTask(readTask);
 		if(readTask.answerDifficulty > 0 && readTask.answerLayout != null && readTask.answerLayout.Length > 0) {
 			string[] linesToWriteInCache = { messageReceived.result };
 			string pathToCacheFile = GlobalUtils.GetPathToStatisticCacheFor_TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT(readTask.answerKey2, (int)difficulty, theme, layout);

@@ -80,6 +80,13 @@ public class WebServerStatsUPLOAD_UNPOSTED_STATISTICS
 		else
 		{
             _isPostingData = false;
+			// Only the statistic that failed and those after it are left to post
+			List<string> linesLeft = new List<string>();
+			for (int i = currentStatisticIndex - 1; i < statistics.Count; i++)
+			{
+				linesLeft.Add(statistics[i].Key + GlobalUtils.INNER_STRING_SEPARATOR + statistics[i].Value.ToString() + "\n");
+			}
+			FilesUtils.WriteAllLinesToFile(linesLeft.ToArray(), filePath);
 			onUpdateDone(p_state);
 		}
 	}
