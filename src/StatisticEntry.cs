@@ -99,6 +99,7 @@ public class StatisticEntry
             }
             catch (Exception)
             {
+                returnValue = null;
             }
         }
 
