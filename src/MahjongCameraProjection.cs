@@ -52,6 +52,11 @@ public class MahjongCameraProjection : MonoBehaviour, IMessageObserver
         MessageDispatcher.Instance.attachObserver(this, typeof(MessageCreateNewGameFromCurrentLayout));
     }
 
+    private void OnDestroy()
+    {
+        MessageDispatcher.Instance.detachObserver(this);
+    }
+
     void Update()
     {
         if (_mainToolBar.GetClosingStackSize() == 0)
@@ -79,7 +84,7 @@ public class MahjongCameraProjection : MonoBehaviour, IMessageObserver
                     if (Time.fixedTime - _timeForFirstTap < 0.6f)
                     {
                         Vector2 secondTap = Input.GetTouch(0).position;
-                        if ((secondTap - _tapPosition).magnitude < 0.03f)
+                        if ((secondTap - _tapPosition).magnitude < 0.03f * Screen.width)
                         {
                             xOffset = yOffset = zoomOffset = 0;
                         }
