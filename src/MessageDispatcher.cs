@@ -83,6 +83,12 @@ public sealed class MessageDispatcher
                 {
                     IMessageObserver observer = observerList[i];
                     observer.OnMessage(msg);
+                    // An observer detached meanwhile shifted the list: the next one now stands at i
+                    if (i < observerList.Count && observerList[i] != observer)
+                    {
+                        --i;
+                        --max;
+                    }
                 }
                 else
                 {
