@@ -57,6 +57,7 @@ public class RestCountBehaviour : MonoBehaviour, IRendering, IMessageObserver {
         MessageDispatcher.Instance.attachObserver( this, typeof( MessageInitializeGameComponents ) );
         MessageDispatcher.Instance.attachObserver( this, typeof( MessageUpdateObjectsUsingTheme ) );
         MessageDispatcher.Instance.attachObserver( this, typeof( MessageMahjongEventNewTilePartiallySelected ) );
+        MessageDispatcher.Instance.attachObserver( this, typeof( MessageDestroyGameObjects ) );
     }
 
     // Use this for initialization
@@ -76,8 +77,8 @@ public class RestCountBehaviour : MonoBehaviour, IRendering, IMessageObserver {
         }
     }
     public void OnInitializeObjects( ) {
-        // The pool is built only once; later initialization messages just hide all ten components,
-        // so a new game starts with no overlay showing.
+        // The pool is built once after each destroy message; an initialization message without one
+        // just hides all ten components, so a new game starts with no overlay showing.
         if ( isInitialized == false ) {
 
             dynamicBoards = new MahjongRenderingComponent[10];
@@ -193,7 +194,9 @@ public class RestCountBehaviour : MonoBehaviour, IRendering, IMessageObserver {
             for ( int i = 0, l_count = dynamicBoards.Length; i < l_count; i++ ) {
                 dynamicBoards[i].freeMemory( );
             }
+            dynamicBoards = null;
         }
+        isInitialized = false;
     }
 
     void FillStaticArrays( ) {
@@ -256,9 +259,9 @@ public class RestCountBehaviour : MonoBehaviour, IRendering, IMessageObserver {
         p_material.SetColor( "_Color", new Color( 1, 1, 1, l_alpha ) );
 
         // The component is hidden and its stored values are cleared when the overlay never passed
-        // the threshold (stored coefficient under 1), or once the scaled distance reaches
-        // FADE_DURATION, e.g. at a coefficient of 0.66.
-        if ( p_currentBoard.userFloat4 < 1 || l_coef >= FADE_DURATION ) {
+        // the threshold (stored coefficient under 1), or once the scaled distance reaches 1 (alpha
+        // 0), e.g. at a coefficient of 0.9.
+        if ( p_currentBoard.userFloat4 < 1 || l_coef >= 1 ) {
             p_currentBoard.isReadyToBeActivated = false; p_currentBoard.gameObject.SetActive( false );
             p_currentBoard.userFloat4 = 0; p_currentBoard.userFloat5 = 0;
         }

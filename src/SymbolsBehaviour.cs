@@ -60,6 +60,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongUpdateTilesUV));
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongGameTilesInsertedIntoComboList));
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongGameIsBeingShuffled));
+		MessageDispatcher.Instance.attachObserver(this, typeof(MessageDestroyGameObjects));
 	}
 
 	// Use this for initialization
@@ -439,6 +440,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 				dynamicBoards[i].freeMemory();
 				dynamicBoards[i] = null;
 			}
+			dynamicBoards = null;
 		}
         if (staticBoard != null)
         {
@@ -450,7 +452,9 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 				dynamicBoardsCombos[i].freeMemory();
 				dynamicBoardsCombos[i] = null;
 			}
+			dynamicBoardsCombos = null;
 		}
+		isInitialized = false;
 	}
 	
 	private void FillStaticArrays() {

@@ -86,6 +86,7 @@ public class TargetsBehaviour : MonoBehaviour, IRendering, IMessageObserver
         d.attachObserver( this, typeof(MessageMahjongEventNewAssociation) );
         d.attachObserver( this, typeof(MessageMahjongEventNewUndo) );
         d.attachObserver( this, typeof(MessageMahjongEventNewTileFullySelected) );
+        d.attachObserver( this, typeof(MessageDestroyGameObjects) );
     }
 
     /**
@@ -360,7 +361,9 @@ public class TargetsBehaviour : MonoBehaviour, IRendering, IMessageObserver
                 dynamicBoards[i].freeMemory();
                 dynamicBoards[i] = null;
             }
+            dynamicBoards = null;
         }
+        isInitialized = false;
     }
     
     

@@ -87,6 +87,7 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongGameTilesInsertedIntoComboList));
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongGameHighlightBorderTiles));
 		MessageDispatcher.Instance.attachObserver(this, typeof(MessageMahjongGameIsBeingShuffled));
+		MessageDispatcher.Instance.attachObserver(this, typeof(MessageDestroyGameObjects));
 	}
 	
 	// Use this for initialization
@@ -561,6 +562,7 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 				this.dynamicBoardsOpaques[i].freeMemory();
 				this.dynamicBoardsOpaques[i] = null;
 			}
+			this.dynamicBoardsOpaques = null;
 		}
 		
 		if (this.dynamicBoardsTransparents != null)
@@ -570,6 +572,7 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 				this.dynamicBoardsTransparents[i].freeMemory();
 				this.dynamicBoardsTransparents[i] = null;
 			}
+			this.dynamicBoardsTransparents = null;
 		}
 		
 		if (this.dynamicBoardsCombos != null)
@@ -579,6 +582,7 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 				this.dynamicBoardsCombos[i].freeMemory();
 				this.dynamicBoardsCombos[i] = null;
 			}
+			this.dynamicBoardsCombos = null;
 		}
 		
 		if (this.staticBoard != null)
@@ -586,6 +590,7 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 			staticBoard.freeMemory();
             staticBoard = null;
 		}
+		isInitialized = false;
 	}
 	
 	void FillStaticArrays() {
