@@ -231,6 +231,14 @@ public class ArrivalCurveBehaviour : MonoBehaviour, IMessageObserver
             symbolsInitialPositions = (Vector3[])symbolsWorkingPositions.Clone();
         }
 
+        if (tilesWorkingPositions == null || symbolsWorkingPositions == null)
+        {
+            // No board to move: the tiles are played where they lie.
+            mArrivalTime = -1;
+            MessageDispatcher.Instance.postMessage(MessageEnableInputs.Create());
+            return;
+        }
+
         mArrivalTime = timeToMakeArrival + delayBeforeStartArrival;
 
         for (int ti = 0, tisz = tilesWorkingPositions.Length; ti < tisz; ++ti)

@@ -299,7 +299,7 @@ public sealed class GlobalFilesBehaviour
 			// Store the AssetBundle
 			if (elementCurrentlyDownloaded.listOfFiles != null)
 			{
-				if (p_www.www.assetBundle != null)
+				if (p_www.www != null && p_www.www.assetBundle != null)
 				{
 					assetBundlesFiles.Add(p_www.www.assetBundle, elementCurrentlyDownloaded.listOfFiles);
 				}
