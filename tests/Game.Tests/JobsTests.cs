@@ -50,6 +50,11 @@ public class JobsTests
         Program.Execute("tap 100 100");
         Program.Execute("tap 100 100");
         Assert.Equal(l_start, TileOnScreen(0));
+        // A second tap a few pixels from the first is a double tap too.
+        Program.Execute("scroll 100");
+        Program.Execute("tap 100 100");
+        Program.Execute("tap 104 103");
+        Assert.Equal(l_start, TileOnScreen(0));
     }
 
     // Choose a layout and change theme, with the server stand-in answering.

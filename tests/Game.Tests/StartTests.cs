@@ -62,6 +62,36 @@ public class StartTests
         StatisticEntry l_back = Assert.Single(l_read.statistics);
         Assert.Equal(l_entry.ToString(), l_back.ToString());
         Assert.True(l_back.IsCRCValid());
+        Assert.Null(StatisticEntry.CreateFromString("0|1|asian"));
+    }
+
+    [Fact]
+    public void FilesAreWrittenUnderAPlainNameAndNamedThroughADottedFolder()
+    {
+        string l_folder = TestGame.NewRun();
+        string l_current = Directory.GetCurrentDirectory();
+        Directory.SetCurrentDirectory(l_folder);
+        try
+        {
+            Assert.True(FilesUtils.WriteAllLinesToFile(new[] { "line" }, "plain.txt"));
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(l_current);
+        }
+        Assert.Equal("line", File.ReadAllText(Path.Combine(l_folder, "plain.txt")));
+        Assert.Equal("file", FilesUtils.ExtractFileNameWithoutExtention("themes.v2/file"));
+    }
+
+    [Fact]
+    public void AnObserverThatDetachesItselfLeavesTheMessageToTheNextOne()
+    {
+        TestGame.NewRun();
+        TestGame.Recorder l_first = new TestGame.Recorder(typeof(MessageEnableInputs));
+        l_first.onMessage = p_msg => MessageDispatcher.Instance.detachObserver(l_first);
+        TestGame.Recorder l_next = new TestGame.Recorder(typeof(MessageEnableInputs));
+        MessageDispatcher.Instance.postMessage(MessageEnableInputs.Create());
+        Assert.Single(l_next.posted);
     }
 
     [Fact]
@@ -77,6 +107,25 @@ public class StartTests
         JSONObject l_broken = new JSONObject();
         l_broken.BuildFromString("{\"theme description\": {\"version\": 1}}");
         Assert.False(new ThemeStructure("broken", l_broken).isValid());
+
+        JSONObject l_twice = new JSONObject();
+        l_twice.BuildFromString(File.ReadAllText(l_path).Replace("\"infos\": [", "\"infos\": [{\"lang\": \"en\", \"name\": \"A\", \"desc\": \"B\"}, "));
+        Assert.Equal("A", new ThemeStructure(l_path, l_twice).GetInfos()["en"].Key);
+    }
+
+    [Fact]
+    public void AThemeWhoseFileFailsToLoadIsNotLoaded()
+    {
+        TestGame.StartPlayer();
+        string l_path = Path.Combine(Application.dataPath, "Resources", "descriptions", "theme_asian_description.json");
+        JSONObject l_json = new JSONObject();
+        l_json.BuildFromString(File.ReadAllText(l_path).Replace("layout_Hut.txt", "layout_Missing.txt"));
+        bool? l_loaded = null;
+        TestGame.Recorder l_recorder = new TestGame.Recorder(typeof(MessageThemeLoaded));
+        l_recorder.onMessage = p_msg => l_loaded = ((MessageThemeLoaded)p_msg).isSuccess;
+        new ThemeStructureCache(new ThemeStructure(l_path, l_json), "asian");
+        Assert.True(TestGame.RunUntil(() => l_loaded != null));
+        Assert.False(l_loaded);
     }
 
     [Fact]

@@ -83,6 +83,7 @@ public static class TestGame
     public class Recorder : IMessageObserver
     {
         public System.Collections.Generic.List<Type> posted = new System.Collections.Generic.List<Type>();
+        public Action<IMessage> onMessage;
 
         public Recorder(params Type[] p_types)
         {
@@ -95,6 +96,10 @@ public static class TestGame
         void IMessageObserver.OnMessage(IMessage p_msg)
         {
             posted.Add(p_msg.GetType());
+            if (onMessage != null)
+            {
+                onMessage(p_msg);
+            }
         }
     }
 

@@ -22,6 +22,20 @@ public class UiTests
 	}
 
 	[Fact]
+	public void AnAnswerThatAsksAgainGetsTheSecondAnswerToo()
+	{
+		TestGame.StartPlayer();
+		MainToolbarController l_toolbar = Scenes.Find<MainToolbarController>("MainToolbar");
+		bool? l_second = null;
+		l_toolbar.ShowMessageBox(MainToolbarController.MessageBoxType.TYPE_QUESTION, "maintoolbar.question.doyouwanttorestart",
+			p_yes => l_toolbar.ShowMessageBox(MainToolbarController.MessageBoxType.TYPE_QUESTION, "maintoolbar.question.doyouwanttoreplay", p_again => l_second = p_again));
+		Program.Execute("send MessageBoxYes OnClick");
+		Assert.Contains("MessageBoxBody: Do you want to replay this game from the start?", ScreenView.Describe());
+		Program.Execute("send MessageBoxNo OnClick");
+		Assert.False(l_second);
+	}
+
+	[Fact]
 	public void ShownClickPositionSelectsItsTile()
 	{
 		MahjongGrid l_grid = TestGame.StartPlayer().mahjongGrid;

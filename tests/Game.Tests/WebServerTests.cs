@@ -2,8 +2,10 @@
 // DialogWin, DialogChangeTheme and the WebServerStats* jobs), against the server stand-in started on a free
 // loopback port as the player starts it.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using UnityEngine;
@@ -65,6 +67,33 @@ public class WebServerTests
 	}
 
 	[Fact]
+	public void AnUploadRefusedHalfwayKeepsOnlyTheStatisticsLeft()
+	{
+		StartPlayerOnFreePort();
+		Process l_server = Program.StartServer();
+		try
+		{
+			// PLAYER_1 holds keys that the server never gave: its statistic is refused.
+			PlayerDefinition l_stranger = UserPreferences.GetPlayerDefinition(UserPreferences.IDENTIFIER_PLAYER_1);
+			l_stranger.SetKeys123(1, 99, 1);
+			l_stranger.SetIsUpdatedOnServer(true);
+			UserPreferences.UpdatePlayerDefinition(UserPreferences.IDENTIFIER_PLAYER_1, l_stranger);
+			string l_refused = UserPreferences.IDENTIFIER_PLAYER_1 + "|" + StatisticEntry.CreateRandom("asian", "Hut");
+			string l_file = GlobalUtils.GetStatisticsToSendLatterOnPath();
+			File.WriteAllText(l_file, UserPreferences.IDENTIFIER_PLAYER_0 + "|" + StatisticEntry.CreateRandom("asian", "Hut") + "\n" + l_refused + "\n");
+			WebServerStatsUsingPlayer.State? l_state = null;
+			new WebServerStatsUPLOAD_UNPOSTED_STATISTICS(p_state => l_state = p_state);
+			Assert.True(TestGame.RunUntil(() => l_state != null));
+			Assert.Equal(WebServerStatsUsingPlayer.State.NOK, l_state);
+			Assert.Equal(new[] { l_refused }, File.ReadAllLines(l_file).Where(p_line => p_line.Length > 0));
+		}
+		finally
+		{
+			l_server.Kill();
+		}
+	}
+
+	[Fact]
 	public void OfflineWinGoesToTheFileAndIsUploadedOnceTheServerAnswers()
 	{
 		StartPlayerOnFreePort();
@@ -83,12 +112,14 @@ public class WebServerTests
 		{
 			Program.Execute("send WinDialog OnButtonChangeTheme");
 			Assert.True(TestGame.RunUntil(() => !File.Exists(l_file)));
-			// Read back: the job calls back more than once, the server's answer last.
-			WebServerStatsUsingPlayer.State? l_state = null;
+			// Read back: the job calls back once, with the server's answer.
+			List<WebServerStatsUsingPlayer.State> l_states = new List<WebServerStatsUsingPlayer.State>();
 			WebServerStatsTYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT l_best = new WebServerStatsTYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT(
-				l_won.GetDifficulty(), l_won.GetThemeName(), l_won.GetLayoutName(), l_player, p_state => l_state = p_state);
+				l_won.GetDifficulty(), l_won.GetThemeName(), l_won.GetLayoutName(), l_player, l_states.Add);
 			l_best.DoUpdate();
-			Assert.True(TestGame.RunUntil(() => l_state == WebServerStatsUsingPlayer.State.OK_FROM_SERVER));
+			Assert.True(TestGame.RunUntil(() => l_states.Count > 0));
+			Host.Run(1f);
+			Assert.Equal(new[] { WebServerStatsUsingPlayer.State.OK_FROM_SERVER }, l_states);
 			Assert.Equal(l_won.GetScore(), l_best.readTask.bestScore);
 		}
 		finally
