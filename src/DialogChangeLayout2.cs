@@ -368,7 +368,7 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
     {
 
 
-        _invalidateStats = !gameObject.activeInHierarchy;
+        _invalidateStats = !gameObject.activeInHierarchy || p_state == WebServerStatsUsingPlayer.State.NOK;
 
         if (!UpdateRequests())
 		{

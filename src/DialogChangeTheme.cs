@@ -548,11 +548,11 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
     private void UpdateTotalPlayingTime()
     {
         int l_total = _statisticsEvaluator.GetTotalPlayingTime();
-        if (l_total > 0)
+        if (l_total >= 0)
         {
             int h, m, s;
             GlobalUtils.ConvertToHoursMinutesSeconds(l_total, out h, out m, out s);
-            if (m > 1)
+            if (h > 0 || m > 1)
             {
                 labelTotalTime.GetComponent<UILabel>().text = Localization.instance.Get("dialog.selecttheme.label.totalPlayingTime").Replace("{0}", h.ToString()).Replace("{1}", m.ToString());
             }
@@ -652,6 +652,10 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
             _mainToolBar.ShowMessageBox(MainToolbarController.MessageBoxType.TYPE_IN_PROGRESS, "dialog.selecttheme.dialog.themeLoadingInProgress", OnCancelThemeDownload);
             Debug.Log("Downloading theme at: " + l_webPath);
             MessageDispatcher.Instance.postMessage(MessageDownloadFile.Create(_currentWebLoadingObject, OnAssetBundleDownloadingSucceed, OnAssetBundleDownloadingFailed));
+        }
+        else
+        {
+            OnThemeStructureFileLoadingFailed(p_www);
         }
     }
 

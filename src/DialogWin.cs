@@ -86,8 +86,8 @@ public class DialogWin : MonoBehaviour
   {
     int l_score = MahjongManager.Instance.GetCurrentScore();
     int l_time = (int)MahjongManager.Instance.GetCurrentTime();
-    int l_scoreBonus = ((l_time < 1000) ? (3 * (1000 - l_time) / 1000) : 0);
-    l_scoreBonus = l_score * l_scoreBonus;
+    int l_scoreBonus = ((l_time < 1000) ? (3 * (1000 - l_time)) : 0);
+    l_scoreBonus = (int)((long)l_score * l_scoreBonus / 1000);
     int l_scoreTotal = l_score + l_scoreBonus;
 
     _facebookScore = l_score;

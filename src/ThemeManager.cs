@@ -169,9 +169,8 @@ public sealed class ThemeManager : MonoBehaviour
     public string DeleteThemeFromDisk(string p_themeNameLowerCase)
     {
         string result_persistentBasePath_theme = null;
-        if (IsThemeListedInListOfExisting(p_themeNameLowerCase))
+        if (IsThemeListedInListOfExisting(p_themeNameLowerCase) && existingThemeFolders.TryGetValue(p_themeNameLowerCase, out result_persistentBasePath_theme))
         {
-            result_persistentBasePath_theme = existingThemeFolders[p_themeNameLowerCase];
             FilesUtils.DeleteFolder(result_persistentBasePath_theme);
         }
         return result_persistentBasePath_theme;

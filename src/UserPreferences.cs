@@ -852,9 +852,8 @@ public class UserPreferences {
 	/// </summary>
 	/// <param name="p_value">current theme lighting value</param>
 	public static void SetLightingForTheme(float p_value, string p_themeName){
-		// The key is built from GetCurrentTheme(), so the value is stored for the current theme
-		// whatever p_themeName holds.
-		string key = LIGHTING_FOR_THEME_ + GetCurrentTheme();
+		// The key is the one GetLightingForTheme reads for p_themeName.
+		string key = LIGHTING_FOR_THEME_ + p_themeName;
 		PlayerPrefs.SetFloat(key, p_value);
 	}
 	
