@@ -23,7 +23,10 @@ public class AsyncTaskReadPlayerStatistics : AsyncTask
         {
             readPlayerStatistics = new PlayerStatistics();
         }
+	}
 
+	public override void OnThreadRun()
+	{
         bool isSuccess = false;
         string[] lines = FilesUtils.ReadFileAsStringArray(absFilePath);
         if (lines != null)
@@ -33,12 +36,9 @@ public class AsyncTaskReadPlayerStatistics : AsyncTask
                 string str = lines[i];
                 readPlayerStatistics.AddAStringEntry(str);
             }
+            isSuccess = true;
         }
         SetTaskDone(isSuccess);
-	}
-
-	public override void OnThreadRun()
-	{
     }
 
     public override void OnTaskDone()

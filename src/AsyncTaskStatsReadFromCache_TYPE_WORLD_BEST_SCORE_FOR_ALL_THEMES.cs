@@ -30,7 +30,7 @@ public class AsyncTaskStatsReadFromCache_TYPE_WORLD_BEST_SCORE_FOR_ALL_THEMES : 
 			int len = 0;
 			if ( int.TryParse(tab[2], out len) )
 			{
-				for( int p=0, f = len; p<f; ++p )
+				for( int p=0, f = len; p<f && 4 + 2 * p < tab.Length; ++p )
 				{
 					string cT = tab[3 + 2 * p];
 					int sT = 0;

@@ -87,11 +87,14 @@ public class GlobalWebServerBehaviour : MonoBehaviour, IMessageObserver
 				if (msg.onFailure != null)
 					msg.onFailure(msg);
 			}
-			else if (msg.onSuccess != null)
+			else
 			{
 				msg.result = www.text;
 				if (www.text.Contains("DB_ACTIONS_OK"))
-					msg.onSuccess(msg);
+				{
+					if (msg.onSuccess != null)
+						msg.onSuccess(msg);
+				}
 				else
 				{
 					msg.isConnectionToTheServerWorked = true;
@@ -99,6 +102,7 @@ public class GlobalWebServerBehaviour : MonoBehaviour, IMessageObserver
 						msg.onFailure(msg);
 				}
 			}
+			www.Dispose();
 		}
 	}
 }

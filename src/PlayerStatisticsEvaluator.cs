@@ -44,6 +44,7 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
     {
         layoutsHashIdentifiers.Clear();
         themeHashIdentifiers.Clear();
+        hashCounterThemes = hashCounterLayouts = 1;
 
         cacheLayoutBestScore.Clear();
         cacheLayoutBestTime.Clear();

@@ -45,6 +45,9 @@ public class StatisticsManager {
 				MessageDispatcher.Instance.postMessage(MessageAsyncAction.Create(new AsyncTaskWriteLinesToFile(statsAsStrings, path, p_onWriteFinished)));
 			}
 		}
+		else if(p_onWriteFinished != null) {
+			p_onWriteFinished(false);
+		}
 	}
 	
 	public static StatisticsManager Instance

@@ -35,9 +35,9 @@ public class WebServerStatsTYPE_WORLD_BEST_SCORE_FOR_ALL_THEMES
 			p_msg as MessageWebServer_TYPE_WORLD_BEST_SCORE_FOR_ALL_THEMES;
 		readTask = new AsyncTaskStatsReadFromCache_TYPE_WORLD_BEST_SCORE_FOR_ALL_THEMES(string.Empty, null);
 		readTask.OnLineRead(msg.result);
-		OnDataReadyInAsyncTask(readTask);
 		if (readTask.difficulty > 0)//la difficulté est la clé du fichier stats type 3
 		{
+			OnDataReadyInAsyncTask(readTask);
 			string[] lines = { msg.result };
 			string filepathUsedAsKey = GlobalUtils.GetPathToStatisticCacheFor_TYPE_WORLD_BEST_SCORE_FOR_ALL_THEMES(readTask.difficulty);
 			MessageDispatcher.Instance
@@ -48,6 +48,7 @@ public class WebServerStatsTYPE_WORLD_BEST_SCORE_FOR_ALL_THEMES
 		else
 		{
 			Debug.LogWarning("Weird result from server (no valid difficulty):" + msg.result);
+			ExtractFromCache();
 		}
 	}
 	
