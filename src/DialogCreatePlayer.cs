@@ -321,6 +321,8 @@ public class DialogCreatePlayer : MonoBehaviour
             texture.Apply();
             Texture2D resizedTexture = GlobalUtils.ExtractSubRectFromTexture(texture, rect, PHOTO_SIZE, PHOTO_SIZE);
             byte[] bytes = resizedTexture.EncodeToPNG();
+            Destroy(texture);
+            Destroy(resizedTexture);
             string path = GlobalUtils.GetPlayerPhotoPath(workingPlayerId);
             FilesUtils.WriteBytesToFile(bytes, path);
 

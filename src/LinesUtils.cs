@@ -24,7 +24,8 @@ public class LinesUtils
 	
 	public static void DestroyMaterial()
 	{
-		// Only drops the reference; the next draw creates a fresh material.
+		// Destroys it; the next draw creates a fresh material.
+		Object.Destroy(material);
 		material = null;
 	}
 	

@@ -459,7 +459,7 @@ public class MahjongLayout : IMemento
         {
             if (number2 >= 0 && number2 <= nine_char)
             {
-                if (number1 >= 0 && number1 <= nine_char)
+                if (number3 >= 0 && number3 <= nine_char)
                 { // 111
                     a = number1;
                     b = number2;

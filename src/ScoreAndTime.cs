@@ -48,6 +48,7 @@ public class ScoreAndTime : MonoBehaviour, IMessageObserver  {
 			_lastScore = _lastMinutes = _lastSeconds = -10;
 			OnScoreUpdated(0);
 			OnTimeUpdated(0f);
+			Destroy(avatarTexture.mainTexture);
 			avatarTexture.mainTexture = null;            
 			StartCoroutine(UpdateAvatarTexture());
 		} else if(type == typeof(MessageMahjongAddScore)) {
@@ -67,9 +68,10 @@ public class ScoreAndTime : MonoBehaviour, IMessageObserver  {
 			if(FilesUtils.IsFileExists(photoPath)) {
 				WWW www = new WWW(photoPath);
 				yield return www;
-				if(www.error == null && www.texture != null && www.texture.width > 32) {
+				Texture2D l_texture = www.texture;
+				if(www.error == null && l_texture != null && l_texture.width > 32) {
 					avatarTexture.gameObject.SetActive(true);
-					avatarTexture.mainTexture        = www.texture;
+					avatarTexture.mainTexture        = l_texture;
 				}
 			}
 		}
