@@ -164,8 +164,7 @@ public class ArrivalCurveBehaviour : MonoBehaviour, IMessageObserver
 
 			if( recomputePositions )
 			{
-				float angle = t;
-				float angle3 = angle * angle * angle;
+				float angle3 = t * t * t;
 
 				// Tiles come in blocks of 12 vertices, and each block's offset comes from its
 				// first vertex so the tile moves as one. Higher x, y or z starts it farther out:

@@ -33,8 +33,7 @@ public class AsyncTaskReadPlayerStatistics : AsyncTask
         {
             for (int i = 0; i < lines.Length; ++i)
             {
-                string str = lines[i];
-                readPlayerStatistics.AddAStringEntry(str);
+                readPlayerStatistics.AddAStringEntry(lines[i]);
             }
             isSuccess = true;
         }

@@ -61,8 +61,8 @@ public class BumpLightBehaviour : MonoBehaviour, IMessageObserver
 		if (_dt > timeToReach)
 		{
 			_dt = 0;
-			int rx = GlobalUtils.GetRandom(0, (int)(2 * delta)) - ((int)delta);
-			int ry = GlobalUtils.GetRandom(0, (int)(2 * delta)) - ((int)delta);
+			int rx = GlobalUtils.GetRandom(0, 2 * delta) - delta;
+			int ry = GlobalUtils.GetRandom(0, 2 * delta) - delta;
 			
 			_origin = Quaternion.Euler(new Vector3(centerRX, centerRY, 0));
 			_current = _target;

@@ -151,7 +151,7 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
         if (l_msgType == typeof(MessageThemeLoaded))
         {
             MessageThemeLoaded l_messageThemeLoaded = (MessageThemeLoaded)p_msg;
-            OnThemeLoaded((l_messageThemeLoaded.isSuccess));
+            OnThemeLoaded(l_messageThemeLoaded.isSuccess);
         }
         else if (l_msgType == typeof(MessageMahjongGameIsWon))
         {

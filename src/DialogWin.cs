@@ -248,8 +248,8 @@ public class DialogWin : MonoBehaviour
 
     string l_layoutName = ThemeManager.Instance.GetThemeLayoutName(workingLayoutIndex);
 
-    int l_score = (int)_statisticsEvaluator.GetLayoutBestScore(workingTheme, l_layoutName, StatisticEntry.Mode.MODE_SINGLE_PLAYER, StatisticEntry.State.STATE_WON, workingDifficulty);
-    int l_time = (int)_statisticsEvaluator.GetLayoutBestTime(workingTheme, l_layoutName, StatisticEntry.Mode.MODE_SINGLE_PLAYER, StatisticEntry.State.STATE_WON, workingDifficulty);
+    int l_score = _statisticsEvaluator.GetLayoutBestScore(workingTheme, l_layoutName, StatisticEntry.Mode.MODE_SINGLE_PLAYER, StatisticEntry.State.STATE_WON, workingDifficulty);
+    int l_time = _statisticsEvaluator.GetLayoutBestTime(workingTheme, l_layoutName, StatisticEntry.Mode.MODE_SINGLE_PLAYER, StatisticEntry.State.STATE_WON, workingDifficulty);
 
     layoutDataManager.UpdatePlayerScoreAndTime(l_score, l_time);
   }
@@ -349,7 +349,7 @@ public class DialogWin : MonoBehaviour
       for (int l_layoutIndex = 0; l_layoutIndex < GlobalUtils.LAYOUT_COUNT_PER_THEME; l_layoutIndex++)
       {
         string l_layoutName = l_themeManager.GetThemeLayoutName(l_layoutIndex);
-        int l_score = (int)_statisticsEvaluator.GetLayoutBestScore(workingTheme, l_layoutName, StatisticEntry.Mode.MODE_SINGLE_PLAYER, StatisticEntry.State.STATE_WON, workingDifficulty);
+        int l_score = _statisticsEvaluator.GetLayoutBestScore(workingTheme, l_layoutName, StatisticEntry.Mode.MODE_SINGLE_PLAYER, StatisticEntry.State.STATE_WON, workingDifficulty);
         if (l_score < 0)
         {
           l_findOneToPlay = true;

@@ -18,7 +18,7 @@ public class FacebookIntegration : MonoBehaviour
 	}
 
 	private Action<string> errorCallback = null;
-	private List<FacebookIntegration.FBACTIONS> actionsToDo = new List<FacebookIntegration.FBACTIONS>();
+	private List<FBACTIONS> actionsToDo = new List<FBACTIONS>();
 	private string lastResponse = string.Empty;
 
     private string _theme;
@@ -52,9 +52,9 @@ public class FacebookIntegration : MonoBehaviour
 
 	public void SendFriendsInvitation()
 	{
-		this.actionsToDo.Add(FacebookIntegration.FBACTIONS.INIT);
-		this.actionsToDo.Add(FacebookIntegration.FBACTIONS.LOGIN);
-		this.actionsToDo.Add(FacebookIntegration.FBACTIONS.TELLAFRIEND);
+		this.actionsToDo.Add(FBACTIONS.INIT);
+		this.actionsToDo.Add(FBACTIONS.LOGIN);
+		this.actionsToDo.Add(FBACTIONS.TELLAFRIEND);
 		this.DoActions();
 	}
 
@@ -78,9 +78,9 @@ public class FacebookIntegration : MonoBehaviour
         this._timeRank = p_timeRank;
         
 
-		this.actionsToDo.Add(FacebookIntegration.FBACTIONS.INIT);		
-		this.actionsToDo.Add(FacebookIntegration.FBACTIONS.LOGIN);
-		this.actionsToDo.Add(FacebookIntegration.FBACTIONS.POSTTOWALL);
+		this.actionsToDo.Add(FBACTIONS.INIT);		
+		this.actionsToDo.Add(FBACTIONS.LOGIN);
+		this.actionsToDo.Add(FBACTIONS.POSTTOWALL);
 		this.DoActions();
 	}
 	
@@ -92,7 +92,7 @@ public class FacebookIntegration : MonoBehaviour
 	
 		if (this.actionsToDo.Count > 0)
 		{
-			FacebookIntegration.FBACTIONS _action = this.actionsToDo.ElementAt(0);
+			FBACTIONS _action = this.actionsToDo.ElementAt(0);
 			this.actionsToDo.RemoveAt(0);
 
 			switch (_action) 
@@ -214,7 +214,6 @@ public class FacebookIntegration : MonoBehaviour
 		string _title = Localization.instance.Get("facebook.tellafriend.title");
 		string _message = Localization.instance.Get("facebook.tellafriend.message");
 		
-		string _customTitle = _title;
 		FB.AppRequest(
 			_message,                       //message
 			null,                    		//to
@@ -222,7 +221,7 @@ public class FacebookIntegration : MonoBehaviour
 			null,                           //excludeIds
 			null,                           //maxRecipients
 			string.Empty,                   //data
-			_customTitle,                   //title
+			_title,                         //title
 			this.Callback
 		);
 	}

@@ -133,9 +133,9 @@ public class MahjongLayout : IMemento
                     }
                     description = p_description;
                 }
-                description[countOfTiles * SIZE_OF_DESCRIPTION_ELEMENT] = (sbyte)p_x;
-                description[countOfTiles * SIZE_OF_DESCRIPTION_ELEMENT + 1] = (sbyte)p_y;
-                description[countOfTiles * SIZE_OF_DESCRIPTION_ELEMENT + 2] = (sbyte)z;
+                description[countOfTiles * SIZE_OF_DESCRIPTION_ELEMENT] = p_x;
+                description[countOfTiles * SIZE_OF_DESCRIPTION_ELEMENT + 1] = p_y;
+                description[countOfTiles * SIZE_OF_DESCRIPTION_ELEMENT + 2] = z;
                 countOfTiles++;
                 returnValue = true;
             }

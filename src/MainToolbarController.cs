@@ -130,9 +130,7 @@ public class MainToolbarController : MonoBehaviour, IMessageObserver {
 	IEnumerator CreateFadeOutIn() {
 		faderCollider.SetActive(false);
 		
-		float l_timeToFade  = FADE_OUT_DURATION;
-		
-		yield return new WaitForSeconds(l_timeToFade);
+		yield return new WaitForSeconds(FADE_OUT_DURATION);
 
 		TweenAlpha.Begin(_uipanel.gameObject, 0.3f, 0.4f);
 		TweenPosition.Begin(barOffsetNode, 0.3f, new Vector3(0, 64, 0));

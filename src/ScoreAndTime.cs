@@ -52,8 +52,7 @@ public class ScoreAndTime : MonoBehaviour, IMessageObserver  {
 			avatarTexture.mainTexture = null;            
 			StartCoroutine(UpdateAvatarTexture());
 		} else if(type == typeof(MessageMahjongAddScore)) {
-			var dico = (MessageMahjongAddScore)p_msg;
-			OnCombo(dico.score);
+			OnCombo(((MessageMahjongAddScore)p_msg).score);
 		}
 	}
 	

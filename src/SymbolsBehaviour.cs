@@ -462,7 +462,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 			arrayNormalsSymbolsStatic[ind].Set(0.0f, 0.0f, -1.0f);
 		}
 		// --
-		Color32		colorWhite				= new Color32((byte)255, (byte)255, (byte)255, (byte)255);
+		Color32		colorWhite				= new Color32(255, 255, 255, 255);
 		for( int ind = 0 ; ind < 4 ; ind++ ) {
 			arrayColorsSymbolsStatic[ind]	= colorWhite;
 		}
@@ -564,22 +564,19 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 			float	geometricY		= p_currentBoard.userFloat5;
 			if( geometricY != destY ) {
 				float	zOri, u;
-				float	u1, y1, z, y;
+				float	z, y;
 				
 				// Time update
-				u1				= Mathf.Min(p_currentBoard.userFloat6 + Time.deltaTime, SymbolsBehaviour.TIME_FOR_COMBO_TRANSITION);
-				p_currentBoard.userFloat6	= u1;
-				u				= u1;
+				u				= Mathf.Min(p_currentBoard.userFloat6 + Time.deltaTime, SymbolsBehaviour.TIME_FOR_COMBO_TRANSITION);
+				p_currentBoard.userFloat6	= u;
 				if( u >= SymbolsBehaviour.TIME_FOR_COMBO_TRANSITION ) {
-					u1				= p_currentBoard.userFloat4;
-					p_currentBoard.userFloat5	= u1;
-					geometricY		= u1;
+					geometricY		= p_currentBoard.userFloat4;
+					p_currentBoard.userFloat5	= geometricY;
 				}
 				//
 				zOri			= p_currentBoard.userFloat1;
-				y1				= EasingCurves.easeInQuad(u, geometricY, destY - geometricY, SymbolsBehaviour.TIME_FOR_COMBO_TRANSITION);
-				p_currentBoard.userFloat5	= y1;
-				y				= y1;
+				y				= EasingCurves.easeInQuad(u, geometricY, destY - geometricY, SymbolsBehaviour.TIME_FOR_COMBO_TRANSITION);
+				p_currentBoard.userFloat5	= y;
 				z				= p_currentBoard.userFloat3;
 				
 				p_currentBoard.UpdateInstancePosition(0, new Vector3(zOri, y, z));

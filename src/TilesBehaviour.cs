@@ -749,16 +749,15 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 		if( zActual != y ) {
 			float timeStamp = Mathf.Min(p_currentBoard.userFloat6 + Time.deltaTime, TIME_FOR_COMBO_TRANSITION);
 			p_currentBoard.userFloat6 = timeStamp;
-			float et = timeStamp;
 			
 			// Stop
-			if( et >= TIME_FOR_COMBO_TRANSITION ) {
+			if( timeStamp >= TIME_FOR_COMBO_TRANSITION ) {
 				zActual = y;	
 				p_currentBoard.userFloat5 = zActual;
 			}
 
 			float x = p_currentBoard.userFloat1;
-			float yComboInc = EasingCurves.easeInQuad(et, zActual, y-zActual, TIME_FOR_COMBO_TRANSITION); 
+			float yComboInc = EasingCurves.easeInQuad(timeStamp, zActual, y-zActual, TIME_FOR_COMBO_TRANSITION); 
 			p_currentBoard.userFloat5 = yComboInc;
 			float z = p_currentBoard.userFloat3;
 			
