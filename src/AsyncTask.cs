@@ -61,8 +61,8 @@ public class AsyncTaskAppendLinesToFile : AsyncTask {
 	
 	public override void OnThreadRun() {
 		FilesUtils.CreateAllDirectoriesInPath(absFilePath);
-		bool isReadFileSuccess = FilesUtils.AppendAllTextToFile(lines, absFilePath);
-		SetTaskDone(isReadFileSuccess);
+		bool isSuccess = FilesUtils.AppendAllTextToFile(lines, absFilePath);
+		SetTaskDone(isSuccess);
 	}
 	
 	public override void OnTaskDone() {

@@ -32,11 +32,11 @@ public class AsyncTaskStatsReadFromCache_TYPE_WORLD_BEST_SCORE_FOR_ALL_THEMES : 
 			{
 				for( int p=0, f = len; p<f && 4 + 2 * p < tab.Length; ++p )
 				{
-					string cT = tab[3 + 2 * p];
-					int sT = 0;
-					if ( int.TryParse(tab[4 + 2 * p], out sT) )
+					string themeName = tab[3 + 2 * p];
+					int themeScore = 0;
+					if ( int.TryParse(tab[4 + 2 * p], out themeScore) )
 					{
-						scores.Add(cT, sT);
+						scores.Add(themeName, themeScore);
 					}
 				}
 				lineReadOk = true;

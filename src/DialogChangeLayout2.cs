@@ -699,9 +699,9 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
 			foreach(KeyValuePair<int, LayoutData> l_data in layoutData) {
 	            int l_scoreOrTimeRank = isScoreMode ? l_data.Value.lastPlayerRankScore : l_data.Value.lastPlayerRankTime;
 	            
-	            string l_str2 = null;
+	            string l_title = null;
 	            if (l_scoreOrTimeRank >= 0) {
-	                l_str2 = l_str.Replace("{0}", GlobalUtils.ConvertScore(l_scoreOrTimeRank));
+	                l_title = l_str.Replace("{0}", GlobalUtils.ConvertScore(l_scoreOrTimeRank));
 	                
 	            	float l_ratio;
 	                if (isScoreMode) {
@@ -721,11 +721,11 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
 	                }
 					TweenSliderValue.Begin(l_data.Value.slider, 0.5f, l_ratio);
                 } else {
-	                l_str2 = l_str.Replace("{0}", GlobalUtils.STRING_NO_DATA_AVAILABLE);
+	                l_title = l_str.Replace("{0}", GlobalUtils.STRING_NO_DATA_AVAILABLE);
 					TweenSliderValue.Begin(l_data.Value.slider, 0.5f, 0.0f);
 					
 	            }
-	            l_data.Value.title.text = l_str2;
+	            l_data.Value.title.text = l_title;
             }
 	    }
 	    

@@ -351,15 +351,15 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
         {
             _popupListPlayer.items.Clear();
 
-            System.Action<string> l_setName = ((string x) =>
+            System.Action<string> l_setName = ((string l_playerId) =>
             {
-                string l_i = x;
-                PlayerDefinition l_player = UserPreferences.GetPlayerDefinition(l_i);
+                string l_name = l_playerId;
+                PlayerDefinition l_player = UserPreferences.GetPlayerDefinition(l_name);
                 if (l_player != null)
                 {
-                    l_i = l_player.GetName().Length > 0 ? l_player.GetName() : x;
+                    l_name = l_player.GetName().Length > 0 ? l_player.GetName() : l_playerId;
                 }
-                _popupListPlayer.items.Add(l_i);
+                _popupListPlayer.items.Add(l_name);
             });
             // Initialize with literal name
             l_setName(UserPreferences.IDENTIFIER_PLAYER_0);

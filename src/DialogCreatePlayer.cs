@@ -235,9 +235,9 @@ public class DialogCreatePlayer : MonoBehaviour
             pd.SetCountry(country);
         }
 
-        bool isUpdatedOnServer = (prevName != pd.GetName() || prevEmail != pd.GetEmail());
+        bool isChanged = (prevName != pd.GetName() || prevEmail != pd.GetEmail());
         
-        if (isANewWebCamPhotoTaken || isUpdatedOnServer)
+        if (isANewWebCamPhotoTaken || isChanged)
         {
             pd.SetIsUpdatedOnServer(false);
             UserPreferences.UpdatePlayerDefinition(workingPlayerId, pd);
@@ -251,7 +251,7 @@ public class DialogCreatePlayer : MonoBehaviour
             }
         }
 
-        if (isANewWebCamPhotoTaken || (pd.IsKeysDefined() && isUpdatedOnServer))
+        if (isANewWebCamPhotoTaken || (pd.IsKeysDefined() && isChanged))
         {            
             _mainToolBar.ShowBottomInformation(gameObject, "bottomLine.tryToTransmitDataToServer", 10.0f, false);
             webServerCreateUpdatePlayer = new WebServerStatsCREATE_UPDATE_PLAYER(workingPlayerId, pd, bytes, OnPlayerCreatedOrUpdated);
@@ -304,8 +304,8 @@ public class DialogCreatePlayer : MonoBehaviour
     {
         if (webCamTexture != null)
         {
-            Color32[] orginglpixels;
-            orginglpixels = webCamTexture.GetPixels32();
+            Color32[] originalPixels;
+            originalPixels = webCamTexture.GetPixels32();
 
             float xSize = webCamTexture.width;
             float ySize = webCamTexture.height;
@@ -317,7 +317,7 @@ public class DialogCreatePlayer : MonoBehaviour
             Rect rect = new Rect(x, y, rectSize, rectHeight);
 
             Texture2D texture = new Texture2D(webCamTexture.width, webCamTexture.height, TextureFormat.ARGB32, false);
-            texture.SetPixels32(orginglpixels);
+            texture.SetPixels32(originalPixels);
             texture.Apply();
             Texture2D resizedTexture = GlobalUtils.ExtractSubRectFromTexture(texture, rect, PHOTO_SIZE, PHOTO_SIZE);
             byte[] bytes = resizedTexture.EncodeToPNG();

@@ -118,25 +118,25 @@ public class LinesUtils
 				// Each segment emits one quad: start minus and plus shift, then end plus and
 				// minus. The vertices go round the quad, and colour and width may differ at each
 				// end.
-				Vector3 p1 = new Vector3(p_points[i].x, p_points[i].y, 0);
+				Vector3 p0 = new Vector3(p_points[i].x, p_points[i].y, 0);
                 GL.Color(p_colors[i]);
-                GL.Vertex(p1 - shift);
+                GL.Vertex(p0 - shift);
 				
                 GL.Color(p_colors[i]);
-                GL.Vertex(p1 + shift);				
+                GL.Vertex(p0 + shift);				
 				
                 // Moves to the segment's end point, so the loop advances two entries per quad.
                 i++;
 				
 				shift = normalVector * p_widths[i];
 				
-				Vector3 p0 = new Vector3(p_points[i].x, p_points[i].y, 0);
+				Vector3 p1 = new Vector3(p_points[i].x, p_points[i].y, 0);
 				
                 GL.Color(p_colors[i]);
-                GL.Vertex(p0 + shift);
+                GL.Vertex(p1 + shift);
 				
                 GL.Color(p_colors[i]);
-                GL.Vertex(p0 - shift);
+                GL.Vertex(p1 - shift);
             }
 
             GL.End();

@@ -385,11 +385,11 @@ public class MahjongGrid : IMemento
         bool returnValue = false;
         if (memento is MahjongGrid)
         {
-            MahjongGrid p_grid = (MahjongGrid)memento;
-            tiles = (p_grid.tiles.Clone() as TileFullDescription[]);
-            countOfTiles = p_grid.countOfTiles;
-            seed = p_grid.seed;
-            selectedTile = p_grid.selectedTile;
+            MahjongGrid l_grid = (MahjongGrid)memento;
+            tiles = (l_grid.tiles.Clone() as TileFullDescription[]);
+            countOfTiles = l_grid.countOfTiles;
+            seed = l_grid.seed;
+            selectedTile = l_grid.selectedTile;
             updateAssociableTiles();
             returnValue = true;
         }

@@ -431,12 +431,12 @@ public class MainToolbarController : MonoBehaviour, IMessageObserver {
 		public float	  endTime;
 		public bool		  isAlreadyLocalized;
 		
-		public BottomLineInfo(GameObject p_source, string p_string, float p_startTime, float p_endTime, bool p_isAlreadyLocalized_) {
+		public BottomLineInfo(GameObject p_source, string p_string, float p_startTime, float p_endTime, bool p_isAlreadyLocalized) {
 			this.source  		  = p_source;
 			this.str	 		  = p_string;
 			this.startTime		  = p_startTime;
 			this.endTime 		  = p_endTime;
-			this.isAlreadyLocalized = p_isAlreadyLocalized_;
+			this.isAlreadyLocalized = p_isAlreadyLocalized;
 		}
 		
 		public void Kill() {

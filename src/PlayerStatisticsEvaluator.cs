@@ -108,7 +108,7 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
         int hash = ComputeEvaluatorHash(p_themeName, null, p_mode, p_state, p_difficulty);
         if (!cacheThemeBestScore.TryGetValue(hash, out result))
         {
-            IEnumerable<StatisticEntry> queryEvenInStandardForm = from entry in playerStatistics.statistics
+            IEnumerable<StatisticEntry> matchingEntries = from entry in playerStatistics.statistics
                                                                   where entry.GetThemeName() == p_themeName &&
                                                                   entry.GetDifficulty() == p_difficulty &&
                                                                   entry.GetState() == p_state &&
@@ -118,9 +118,9 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
 
 
 
-            if (queryEvenInStandardForm.Count() > 0)
+            if (matchingEntries.Count() > 0)
             {
-                foreach (StatisticEntry entry in queryEvenInStandardForm)
+                foreach (StatisticEntry entry in matchingEntries)
                 {
                     if (entry.GetScore() > result)
                     {
@@ -146,7 +146,7 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
         int hash = ComputeEvaluatorHash(p_themeName, p_layoutName, p_mode, p_state, p_difficulty);
         if (!cacheLayoutBestScore.TryGetValue(hash, out result))
         {
-            IEnumerable<StatisticEntry> queryEvenInStandardForm = from entry in playerStatistics.statistics
+            IEnumerable<StatisticEntry> matchingEntries = from entry in playerStatistics.statistics
                                                                   where entry.GetThemeName() == p_themeName &&
                                                                   entry.GetLayoutName() == p_layoutName &&
                                                                   entry.GetDifficulty() == p_difficulty &&
@@ -157,10 +157,10 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
 
 
 
-            if (queryEvenInStandardForm.Count() > 0)
+            if (matchingEntries.Count() > 0)
             {
 
-                foreach (StatisticEntry entry in queryEvenInStandardForm)
+                foreach (StatisticEntry entry in matchingEntries)
                 {
                     if (entry.GetScore() > result)
                     {
@@ -186,7 +186,7 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
         int hash = ComputeEvaluatorHash(p_themeName, p_layoutName, p_mode, p_state, p_difficulty);
         if (!cacheLayoutBestTime.TryGetValue(hash, out result))
         {
-            IEnumerable<StatisticEntry> queryEvenInStandardForm = from entry in playerStatistics.statistics
+            IEnumerable<StatisticEntry> matchingEntries = from entry in playerStatistics.statistics
                                                                   where entry.GetThemeName() == p_themeName &&
                                                                   entry.GetLayoutName() == p_layoutName &&
                                                                   entry.GetDifficulty() == p_difficulty &&
@@ -197,10 +197,10 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
 
 
 
-            if (queryEvenInStandardForm.Count() > 0)
+            if (matchingEntries.Count() > 0)
             {
                 result = 99999;
-                foreach (StatisticEntry entry in queryEvenInStandardForm)
+                foreach (StatisticEntry entry in matchingEntries)
                 {
                     if (entry.GetTime() < result)
                     {
@@ -225,7 +225,7 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
         result.Append(p_themeName);
         result.Append(GlobalUtils.INNER_STRING_SEPARATOR);
 
-        IEnumerable<StatisticEntry> queryEvenInStandardForm = from entry in playerStatistics.statistics
+        IEnumerable<StatisticEntry> matchingEntries = from entry in playerStatistics.statistics
                                                               where entry.GetThemeName() == p_themeName &&
                                                               entry.GetDifficulty() == p_difficulty &&
                                                               entry.GetState() == p_state &&
@@ -234,7 +234,7 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
                                                               select entry;
 
         IEnumerable<IGrouping<string, StatisticEntry>> queryGrouping =
-            from entry in queryEvenInStandardForm
+            from entry in matchingEntries
             group entry
             by entry.GetLayoutName();
 
@@ -288,7 +288,7 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
         {
             if (playerStatistics != null && playerStatistics.statistics != null)
             {
-                IEnumerable<StatisticEntry> queryEvenInStandardForm = from entry in playerStatistics.statistics
+                IEnumerable<StatisticEntry> matchingEntries = from entry in playerStatistics.statistics
                                                                       where entry.GetThemeName() == p_themeName &&
                                                                       entry.GetDifficulty() == p_difficulty &&
                                                                       entry.GetState() == StatisticEntry.State.STATE_WON &&
@@ -297,7 +297,7 @@ public class PlayerStatisticsEvaluator : MonoBehaviour
                                                                       select entry;
 
                 IEnumerable<IGrouping<string, StatisticEntry>> queryGrouping =
-                    from entry in queryEvenInStandardForm
+                    from entry in matchingEntries
                     group entry
                     by entry.GetLayoutName();
 

@@ -63,8 +63,8 @@ public class StatisticsManager {
 		string playerStatsFilePath = GlobalUtils.GetPlayerStatisticsPath(p_playerID);
 		MessageDispatcher.Instance.postMessage(MessageAsyncAction.Create(
 			new AsyncTaskReadPlayerStatistics(playerStatsFilePath, p_playerID,
-			                                  delegate(string p_playerId, PlayerStatistics p_onStatisticsReady2) {
-			UpdatePlayerStatistics(p_playerId, p_onStatisticsReady2);
+			                                  delegate(string p_playerId, PlayerStatistics p_ps) {
+			UpdatePlayerStatistics(p_playerId, p_ps);
 			}
 			, p_onStatisticsReady)));
 	}

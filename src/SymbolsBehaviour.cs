@@ -563,7 +563,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 			float	destY			= p_currentBoard.userFloat4;
 			float	geometricY		= p_currentBoard.userFloat5;
 			if( geometricY != destY ) {
-				float	zOri, u;
+				float	x, u;
 				float	z, y;
 				
 				// Time update
@@ -574,12 +574,12 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 					p_currentBoard.userFloat5	= geometricY;
 				}
 				//
-				zOri			= p_currentBoard.userFloat1;
+				x			= p_currentBoard.userFloat1;
 				y				= EasingCurves.easeInQuad(u, geometricY, destY - geometricY, SymbolsBehaviour.TIME_FOR_COMBO_TRANSITION);
 				p_currentBoard.userFloat5	= y;
 				z				= p_currentBoard.userFloat3;
 				
-				p_currentBoard.UpdateInstancePosition(0, new Vector3(zOri, y, z));
+				p_currentBoard.UpdateInstancePosition(0, new Vector3(x, y, z));
 				p_currentBoard.updateMesh(MahjongRenderingComponent.UpdateMesh.VERTICIES);
 			}
 		}

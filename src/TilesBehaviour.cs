@@ -744,20 +744,20 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 		
 		// Handle animation sections where the combos must move
 		float y = p_currentBoard.userFloat4;
-		float zActual = p_currentBoard.userFloat5;
+		float currentY = p_currentBoard.userFloat5;
 		
-		if( zActual != y ) {
+		if( currentY != y ) {
 			float timeStamp = Mathf.Min(p_currentBoard.userFloat6 + Time.deltaTime, TIME_FOR_COMBO_TRANSITION);
 			p_currentBoard.userFloat6 = timeStamp;
 			
 			// Stop
 			if( timeStamp >= TIME_FOR_COMBO_TRANSITION ) {
-				zActual = y;	
-				p_currentBoard.userFloat5 = zActual;
+				currentY = y;	
+				p_currentBoard.userFloat5 = currentY;
 			}
 
 			float x = p_currentBoard.userFloat1;
-			float yComboInc = EasingCurves.easeInQuad(timeStamp, zActual, y-zActual, TIME_FOR_COMBO_TRANSITION); 
+			float yComboInc = EasingCurves.easeInQuad(timeStamp, currentY, y-currentY, TIME_FOR_COMBO_TRANSITION); 
 			p_currentBoard.userFloat5 = yComboInc;
 			float z = p_currentBoard.userFloat3;
 			

@@ -125,7 +125,7 @@ public class WWWIP
                 sb.Append("/Themes/");
 				sb.Append(GlobalUtils.UNITY_VERSION_FOR_BUNDLES);
 
-			}else if (p_location == Location.First ){ // readonly
+			}else if (p_location == Location.PackagedWithProduct ){ // readonly
 				// Use Resources folder in package
 				sb.Append("file://");
                 sb.Append(GlobalUtils.APPLICATION_DATA_PATH);

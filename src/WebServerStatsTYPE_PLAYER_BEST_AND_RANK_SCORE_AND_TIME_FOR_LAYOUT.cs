@@ -24,7 +24,7 @@ public class AsyncTaskStatsReadFromCache_TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIM
 
 	public override bool OnLineRead(string p_line) {
 
-		bool __result = false;
+		bool result = false;
 
 		string[] tokens = p_line.Split(GlobalUtils.INNER_STRING_SEPARATOR_ARRAY, System.StringSplitOptions.None);
 		if(tokens.Length >= 10) {	
@@ -41,9 +41,9 @@ public class AsyncTaskStatsReadFromCache_TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIM
 			int.TryParse(tokens[8], out playerTime);
 			int.TryParse(tokens[9], out rankTime);
 			
-			__result = true;
+			result = true;
 		}
-		return __result;
+		return result;
 	}
 }
 
