@@ -166,10 +166,10 @@ public class DialogChangeLayout : MonoBehaviour
     private IEnumerator UpdateLayoutsAndMedals ()
     {
 		
-		int l_layoutIndexStart = workingMedal * 10;
+		int l_layoutIndexStart = workingMedal * GlobalUtils.LAYOUTS_PER_PAGE;
 		
 		// Display the result
-		for (int i = 0; i < 10; ++i) {
+		for (int i = 0; i < GlobalUtils.LAYOUTS_PER_PAGE; ++i) {
 			string l_id = GlobalUtils.GetLayoutAtlasIdentifier(l_layoutIndexStart + i);
 			layouts[i].spriteName = l_id;
 		}
@@ -303,7 +303,7 @@ public class DialogChangeLayout : MonoBehaviour
 		{
 			disallowLayoutSwitchForSeconds(2);
 			
-			int l_newLayoutIndex = workingMedal * 10 + p_layoutIndex;
+			int l_newLayoutIndex = workingMedal * GlobalUtils.LAYOUTS_PER_PAGE + p_layoutIndex;
 			string l_layoutName = ThemeManager.Instance.GetThemeLayoutName(l_newLayoutIndex);
 			string l_layoutDescription = ThemeManager.Instance.GetThemeLayoutDescription(l_newLayoutIndex);
 			
@@ -411,7 +411,7 @@ public class DialogChangeLayout : MonoBehaviour
                 int l_themeLayoutIndex = ThemeManager.Instance.GetThemeLayoutIndex(l_data.answerLayout);
                 if (l_themeLayoutIndex >= 0)
                 {
-                    LayoutData l_layoutData = layoutData[l_themeLayoutIndex % 10];
+                    LayoutData l_layoutData = layoutData[l_themeLayoutIndex % GlobalUtils.LAYOUTS_PER_PAGE];
                     
                     if (l_data.playerScore >= 0)
                     {

@@ -287,10 +287,10 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
 
 	private IEnumerator UpdateLayoutsAndMedals()
     {
-		int l_layoutIndexStart = workingMedal*10;
+		int l_layoutIndexStart = workingMedal*GlobalUtils.LAYOUTS_PER_PAGE;
 
         
-		for (int k = 0; k < 10; k++) {
+		for (int k = 0; k < GlobalUtils.LAYOUTS_PER_PAGE; k++) {
 			string l_id = GlobalUtils.GetLayoutAtlasIdentifier(l_layoutIndexStart + k);
 			layouts[k].spriteName = l_id;
 		}
@@ -529,7 +529,7 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
 
 		    
 		    // GET THE LAYOUT ID
-		    int l_absoluteLayoutIndex = (workingMedal * 10) + p_layoutIndex;
+		    int l_absoluteLayoutIndex = (workingMedal * GlobalUtils.LAYOUTS_PER_PAGE) + p_layoutIndex;
 
 		    // GET THE LAYOUT NAME
 		    string l_layoutName = ThemeManager.Instance.GetThemeLayoutName(l_absoluteLayoutIndex);
@@ -746,7 +746,7 @@ public class DialogChangeLayout2 : MonoBehaviour, IMessageObserver {
 
                 if (l_layoutIndex >= 0)
                 {
-                    LayoutData l_layoutData = layoutData[l_layoutIndex % 10];
+                    LayoutData l_layoutData = layoutData[l_layoutIndex % GlobalUtils.LAYOUTS_PER_PAGE];
 
                     l_layoutData.lastPlayerScore = l_data.playerScore;
                     l_layoutData.lastPlayerTime = l_data.playerTime;

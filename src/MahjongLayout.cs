@@ -226,9 +226,9 @@ public class MahjongLayout : IMemento
         returnValue.Append(countOfTiles);
         for (int i = 0, imax = countOfTiles; i < imax; i++)
         {
-            sbyte x = description[3 * i + 0];
-            sbyte y = description[3 * i + 1];
-            sbyte z = description[3 * i + 2];
+            sbyte x = description[SIZE_OF_DESCRIPTION_ELEMENT * i + 0];
+            sbyte y = description[SIZE_OF_DESCRIPTION_ELEMENT * i + 1];
+            sbyte z = description[SIZE_OF_DESCRIPTION_ELEMENT * i + 2];
             returnValue.Append("i");
             returnValue.Append(x);
             returnValue.Append(",");
@@ -244,7 +244,7 @@ public class MahjongLayout : IMemento
         int returnValue = 0;
         for (int i = 0, imax = countOfTiles; i < imax; i++)
         {
-            int i3 = 3 * i;
+            int i3 = SIZE_OF_DESCRIPTION_ELEMENT * i;
             sbyte x = description[i3++];
             sbyte y = description[i3++];
             sbyte z = description[i3];
@@ -279,7 +279,7 @@ public class MahjongLayout : IMemento
             sbyte zMax = -128;
             for (int i = 0, imax = countOfTiles; i < imax; i++)
             {
-                int i3 = i * 3;
+                int i3 = i * SIZE_OF_DESCRIPTION_ELEMENT;
                 sbyte x = (sbyte)getNextIntInString(p_levelDescription);
                 sbyte y = (sbyte)getNextIntInString(p_levelDescription);
                 sbyte z = (sbyte)getNextIntInString(p_levelDescription);
@@ -328,7 +328,7 @@ public class MahjongLayout : IMemento
         sbyte zMin = 127;
         for (int i = 0, imax = countOfTiles; i < imax; i++)
         {
-            int i3 = i * 3;
+            int i3 = i * SIZE_OF_DESCRIPTION_ELEMENT;
             sbyte x = description[i3 + 0];
             sbyte y = description[i3 + 1];
             sbyte z = description[i3 + 2];

@@ -256,7 +256,3 @@ public class MahjongRenderingComponent {
 		}
 	}
 }
-
-/// <summary>The counts TargetsBehaviour passes to createGameObject by name: two instances, two triangles each.</summary>
-public static class VertexIndexStep { public const int TWO = 2; }
-public static class UVIndexStep { public const int TWO = 2; }

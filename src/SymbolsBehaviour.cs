@@ -44,7 +44,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 		} else if (type == typeof(MessageMahjongUpdateTilesUV)) {
 			OnUpdateUVs();
 		} else if( type == typeof(MessageMahjongGameIsBeingShuffled) ) {
-			for( int i = 0 ; i < 10 ; i++ ) {
+			for( int i = 0 ; i < MahjongManager.MAX_TILE_COMBOS ; i++ ) {
 				dynamicBoardsCombos[i].gameObject.SetActive(false);
 			}
 		}
@@ -73,17 +73,17 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 			MahjongManager			mng	= MahjongManager.Instance;
 			int						i;
 			
-			for( i = 0 ; i < 10 ; i++ ) {
+			for( i = 0 ; i < MahjongManager.MAX_TILE_ASOC_ON_SCREEN ; i++ ) {
 				if( dynamicBoards[i].gameObject.activeSelf ) {
 					dynamicBoards[i].updateCurrentState(mng.mahjongGrid);
 				}
 			}
 			
 			/* First sort symbols in combo to have right tiles at top of combo list */
-			for( int j = 0 ; j < (10 - 1); j++ ) {
+			for( int j = 0 ; j < (MahjongManager.MAX_TILE_COMBOS - 1); j++ ) {
 				bool	needToContinue	= false;
 				
-				for( int k = 0 ; k < (10 - 1) ; k++ ) {
+				for( int k = 0 ; k < (MahjongManager.MAX_TILE_COMBOS - 1) ; k++ ) {
 					bool	currentSymbolIsActive			= dynamicBoardsCombos[k].gameObject.activeSelf;
 					bool	nextSymbolIsActive				= dynamicBoardsCombos[k + 1].gameObject.activeSelf;
 					if( !currentSymbolIsActive &&
@@ -107,7 +107,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 			}
 			
 			/* Update rendering component for symbols in combo list */
-			for( int j = 0 ; j < 10 ; j++ ) {
+			for( int j = 0 ; j < MahjongManager.MAX_TILE_COMBOS ; j++ ) {
 				if( dynamicBoardsCombos[j].gameObject.activeSelf ) {
 					dynamicBoardsCombos[j].updateCurrentState(mng.mahjongGrid);
 				}
@@ -121,12 +121,12 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 		
         if (!isInitialized) {
 	 		staticBoard				= new MahjongRenderingComponent(null, null);
-			dynamicBoards			= new MahjongRenderingComponent[10];
-			for( int i = 0 ; i < 10 ; i++ ) {
+			dynamicBoards			= new MahjongRenderingComponent[MahjongManager.MAX_TILE_ASOC_ON_SCREEN];
+			for( int i = 0 ; i < MahjongManager.MAX_TILE_ASOC_ON_SCREEN ; i++ ) {
 				dynamicBoards[i]	= new MahjongRenderingComponent(staticBoard, null);
 			}
-			dynamicBoardsCombos		= new MahjongRenderingComponent[10];
-			for( int i = 0 ; i < 10 ; i++ ) {
+			dynamicBoardsCombos		= new MahjongRenderingComponent[MahjongManager.MAX_TILE_COMBOS];
+			for( int i = 0 ; i < MahjongManager.MAX_TILE_COMBOS ; i++ ) {
 				dynamicBoardsCombos[i]	= new MahjongRenderingComponent(staticBoard, null);
 			}
 			
@@ -143,7 +143,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 				"static symbols that don't fade", 						// Object name
 				materialSymbols,										// Material
 				gameObject, 											// Parent
-				144,													// Max instances
+				MahjongGrid.MAX_TILES_PER_BOARD,													// Max instances
 				2,														// UV Count
 				4,														// Attribute count
 				true,													// With tangent
@@ -168,7 +168,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 				null													// Event on updating
 			);
 			// -- DYNAMIC
-			for( int i = 0 ; i < 10 ; i++ ) {
+			for( int i = 0 ; i < MahjongManager.MAX_TILE_ASOC_ON_SCREEN ; i++ ) {
 				Material		materialSymbolsDyn		= new Material(materialSymbols.shader);
 				// --
 				materialSymbolsDyn.SetColor("_Color", Color.white);
@@ -205,7 +205,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 				dynamicBoards[i].gameObject.SetActive(false);
 			}
 			Shader			symbolsShader		= Shader.Find("Mahjong-Tiles-Combo");
-			for( int i = 0 ; i < 10 ; i++ ) {
+			for( int i = 0 ; i < MahjongManager.MAX_TILE_COMBOS ; i++ ) {
 				Material		materialSymbolsDyn	= new Material(symbolsShader);
 				// --
 				materialSymbolsDyn.SetColor("_Color", Color.white);
@@ -245,10 +245,10 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
             isInitialized = true;
         }	
         else {
-			for( int i = 0 ; i < 10 ; i++ ) {
+			for( int i = 0 ; i < MahjongManager.MAX_TILE_ASOC_ON_SCREEN ; i++ ) {
 				dynamicBoards[i].gameObject.SetActive(false);
 			}
-			for( int i = 0 ; i < 10 ; i++ ) {
+			for( int i = 0 ; i < MahjongManager.MAX_TILE_COMBOS ; i++ ) {
 				dynamicBoardsCombos[i].gameObject.SetActive(false);
 			}
 		}
@@ -264,11 +264,11 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 		
 		staticBoard.material.SetTexture("_MainTex", diffuseTexture);
 		staticBoard.material.SetTexture("_BumpMap", bumpTexture);
-		for( int i = 0 ; i < 10 ; i++ ) {
+		for( int i = 0 ; i < MahjongManager.MAX_TILE_ASOC_ON_SCREEN ; i++ ) {
 			dynamicBoards[i].material.SetTexture("_MainTex", diffuseTexture);
 			dynamicBoards[i].material.SetTexture("_BumpMap", bumpTexture);
 		}
-		for( int i = 0 ; i < 10 ; i++ ) {
+		for( int i = 0 ; i < MahjongManager.MAX_TILE_COMBOS ; i++ ) {
 			dynamicBoardsCombos[i].material.SetTexture("_MainTex", diffuseTexture);
 			dynamicBoardsCombos[i].material.SetTexture("_BumpMap", bumpTexture);
 		}
@@ -280,7 +280,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 		MahjongRenderingComponent	dest		= null;
 		int							i			= 0;
 		
-		for( i = 0 ; i < 10 ; i++ ) {
+		for( i = 0 ; i < MahjongManager.MAX_TILE_COMBOS ; i++ ) {
 			if( !dynamicBoardsCombos[i].gameObject.activeSelf ) {
 				dest	= dynamicBoardsCombos[i];
 				break;
@@ -336,7 +336,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 			// If it is, restore the static board tiles but keep the tile into the static board
 			// in that case we just need to reverse the animation
 			if( p_isUndo ) {
-				for( int i = 0 ; i < 10 ; i++ ) {
+				for( int i = 0 ; i < MahjongManager.MAX_TILE_ASOC_ON_SCREEN ; i++ ) {
 					MahjongRenderingComponent	board		= dynamicBoards[i];
 					if( board.gameObject.activeSelf &&
 						board.eventConcerned == MahjongGrid.BoardEvent.BOARD_EVENT_NEW_ASSOCIATION ) {
@@ -360,7 +360,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 				MahjongGrid				grid		= mng.mahjongGrid;
 				int						dest		= -1;
 	
-				for( int i = 0 ; i < 10 ; i++ ) {
+				for( int i = 0 ; i < MahjongManager.MAX_TILE_ASOC_ON_SCREEN ; i++ ) {
 					MahjongRenderingComponent	board		= dynamicBoards[i];
 					if( !board.gameObject.activeSelf ) {
 						dest	= i;
@@ -631,7 +631,7 @@ public class SymbolsBehaviour : MonoBehaviour, IRendering, IMessageObserver
 		float		zOri					= MahjongManager.Instance.l_zStart;
 		float		zOff					= -1.0f;
 		// --
-		for( int i = 0 ; i < 144 ; i++ ) {
+		for( int i = 0 ; i < MahjongGrid.MAX_TILES_PER_BOARD ; i++ ) {
 			if( i < countOfTiles  && !p_mahjongGrid.isTileAssociated(i) ) {
 				float		x						= xOri + xInc * (float)p_mahjongGrid.getXOfTileAt(i);
 				float		y						= yOri + yInc * (float)p_mahjongGrid.getYOfTileAt(i);

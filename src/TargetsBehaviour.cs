@@ -145,8 +145,8 @@ public class TargetsBehaviour : MonoBehaviour, IRendering, IMessageObserver
                      "dynamic targets"
                     ,material
                     ,base.gameObject
-                    ,VertexIndexStep.TWO
-                    ,UVIndexStep.TWO
+                    ,2
+                    ,2
                     ,4
                     ,true
                     ,arrayVerticesTargetsStatic

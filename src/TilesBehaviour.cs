@@ -150,8 +150,7 @@ public class TilesBehaviour : MonoBehaviour, IRendering, IMessageObserver {
 		MahjongManager MM = MahjongManager.Instance;
 		MahjongGrid MG = MM.mahjongGrid;
 		if( staticBoard != null ) {
-			const int TILE_COUNT = 144;
-			for (int i=0; i<TILE_COUNT; ++i) {
+			for (int i=0; i<MahjongGrid.MAX_TILES_PER_BOARD; ++i) {
 				if( p_isHighlight ) {
 					if( MG.isTileAssociable(i) ) {
 						staticBoard.UpdateInstanceColor(i, new Color32(50, 200, 50, 255));

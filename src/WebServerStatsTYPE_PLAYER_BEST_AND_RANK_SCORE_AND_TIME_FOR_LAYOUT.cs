@@ -74,7 +74,7 @@ public class WebServerStatsTYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT :
 		if(GetKeys(out k1, out k2, out k3)) {
 		
 			WWWForm wwwForm = new WWWForm();
-			wwwForm.AddField("requestType", 11);//TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT
+			wwwForm.AddField("requestType", (int)MessageWebServer.Type.TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUT);
 			wwwForm.AddField("difficulty", (int)difficulty);
 			wwwForm.AddField("theme", theme);
 			wwwForm.AddField("layout", layout);

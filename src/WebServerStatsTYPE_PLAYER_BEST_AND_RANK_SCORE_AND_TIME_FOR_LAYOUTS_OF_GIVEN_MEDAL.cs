@@ -81,7 +81,7 @@ public class WebServerStatsTYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUTS_
 		if(GetKeys(out k1, out k2, out k3)) {
 		
 			WWWForm wwwForm = new WWWForm();
-			wwwForm.AddField("requestType", 12);//TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUTS_OF_GIVEN_MEDAL
+			wwwForm.AddField("requestType", (int)MessageWebServer.Type.TYPE_PLAYER_BEST_AND_RANK_SCORE_AND_TIME_FOR_LAYOUTS_OF_GIVEN_MEDAL);
 			wwwForm.AddField("difficulty", (int)difficulty);
 			wwwForm.AddField("theme", theme);
 			wwwForm.AddField("layoutsPage", layoutsPage);
