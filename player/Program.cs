@@ -164,7 +164,7 @@ public static class Program
                     break;
                 }
             }
-            l_argument = typeof(UnityEngine.Object).IsAssignableFrom(l_type) ? (object)Find(l_rest[1])
+            l_argument = typeof(UnityEngine.Object).IsAssignableFrom(l_type) ? Find(l_rest[1])
                 : l_type.IsEnum ? Enum.Parse(l_type, l_rest[1])
                 : Convert.ChangeType(l_rest[1], l_type, CultureInfo.InvariantCulture);
         }

@@ -117,7 +117,7 @@ public static class ScreenView
     }
 
     /// <summary>
-    /// The visible labels on one line (those that the game fills named), then a line for each button, input slider,
+    /// The visible labels on one line (those that the game fills named), then a line for each button, slider,
     /// pop-up and input under p_root.
     /// </summary>
     private static void DescribeWidgets(GameObject p_root, StringBuilder p_text)

@@ -47,7 +47,7 @@ namespace UnityEngine
         string m_error;
         AssetBundle m_assetBundle;
 
-        public WWW(string url) : this(url, (WWWForm)null) { }
+        public WWW(string url) : this(url, null) { }
         public WWW(string url, WWWForm form)
         {
             this.url = url;

@@ -1,4 +1,4 @@
-// Issue 4 of 8: MahjongManager, the game controller, in the player's scenes and the frame loop.
+// MahjongManager, the game controller, in the player's scenes and the frame loop.
 using UnityEngine;
 using Xunit;
 

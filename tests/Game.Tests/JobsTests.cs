@@ -1,6 +1,6 @@
-// The game's jobs (shared/JOBS.md) driven from the player's scenes, one short test each: sharing a win (issue 6);
-// the camera, choosing a layout and changing theme, the player's profile and statistics, the view, the tutorial,
-// quitting and the links (issue 15); and the public calls that no file makes, against the server stand-in.
+// What a player does, driven from the player's scenes, one short test each: sharing a win; the camera, choosing a
+// layout and changing theme, the player's profile and statistics, the view, the tutorial, quitting and the links;
+// and the public calls that no file makes, against the server stand-in.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -19,7 +19,7 @@ public class JobsTests
     public void ShareInTheWinDialogPostsThePerformance()
     {
         TestGame.StartPlayer();
-        TestGame.Deal("c4i0,0,0i2,0,0i4,0,0i6,0,0", 42);
+        TestGame.Deal(ROW, 42);
         TestGame.ClickTile(0);
         TestGame.ClickTile(3);
         TestGame.ClickTile(1);

@@ -1,5 +1,5 @@
-// Issue 5 of 8: the renderers' meshes built through MahjongRenderingComponent, driven by the controller's messages;
-// issue 13: a selection's boards end with it.
+// The renderers' meshes built through MahjongRenderingComponent, driven by the controller's messages, and the end
+// of a selection's boards with it.
 using System;
 using System.IO;
 using System.Linq;

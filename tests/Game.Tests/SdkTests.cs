@@ -1,4 +1,4 @@
-// Issue 8 of 8: the SDK stand-ins through the game's own scripts, in the frame loop.
+// The SDK stand-ins through the game's own scripts, in the frame loop.
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -22,7 +22,7 @@ public class SdkTests
 		FacebookIntegration l_facebook = null;
 		Host.RegisterScene(0, () => l_facebook = new GameObject("facebook").AddComponent<FacebookIntegration>());
 		Host.LoadLevel(0);
-		Host.Frame(1f / 30f);
+		Host.Frame(Program.STEP);
 		l_facebook.Feed("asian", "l01", 1200, 3, 95, 7);
 		string l_response = (string)typeof(FacebookIntegration).GetField("lastResponse", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(l_facebook);
 		Assert.StartsWith("Success Response:", l_response);

@@ -1,4 +1,4 @@
-// Issue 1 of 8: the first commit's own code running on the engine stand-in.
+// The game's own code running on the engine stand-in.
 using System.IO;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Issue 14: the player's statistics (PlayerStatisticsEvaluator), the layout dialog's first opening and the bottom
+// The player's statistics (PlayerStatisticsEvaluator), the layout dialog's first opening and the bottom
 // line, through the player's scenes.
 using System.Diagnostics;
 using System.IO;

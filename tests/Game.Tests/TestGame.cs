@@ -116,7 +116,7 @@ public static class TestGame
             {
                 return false;
             }
-            Host.Frame(1f / 30f);
+            Host.Frame(Program.STEP);
             if (l_frame > p_seconds * 30f)
             {
                 System.Threading.Thread.Sleep(10);

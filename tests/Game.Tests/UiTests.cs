@@ -1,4 +1,4 @@
-// Issue 2 of 8: scene 1's user interface, driven through the player's commands as a user would.
+// Scene 1's user interface, driven through the player's commands as a user would.
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;

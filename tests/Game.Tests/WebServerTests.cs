@@ -1,4 +1,4 @@
-// Issue 7 of 8: the game's statistics on its web server, through the player's scenes (GlobalWebServerBehaviour,
+// The game's statistics on its web server, through the player's scenes (GlobalWebServerBehaviour,
 // DialogWin, DialogChangeTheme and the WebServerStats* jobs), against the server stand-in started on a free
 // loopback port as the player starts it.
 using System;
