@@ -354,7 +354,7 @@ public class DialogChangeTheme : MonoBehaviour, IMessageObserver
             System.Action<string> l_setName = ((string l_playerId) =>
             {
                 string l_name = l_playerId;
-                PlayerDefinition l_player = UserPreferences.GetPlayerDefinition(l_name);
+                PlayerDefinition l_player = UserPreferences.GetPlayerDefinition(l_playerId);
                 if (l_player != null)
                 {
                     l_name = l_player.GetName().Length > 0 ? l_player.GetName() : l_playerId;
